@@ -248,6 +248,7 @@ public class DailyController : MonoBehaviour
             ObscuredPrefs.SetString("fixedDailyTime", string.Empty);
             ObscuredPrefs.Save();
 
+            ToggleMainUIInteraction(true);
             DisplayError(DailyErrorController.DailyErrorType.servererror);
         }
     }

@@ -40,7 +40,7 @@ public class GameController : MonoBehaviour
     {
         if (this.canShake)
         {
-            this.canShake = true;
+            this.canShake = false;
             GameObject anker = this.gameAnchor.gameObject;
             float elapsed = 0f;
             Vector3 originalCamPos = anker.transform.localPosition;
@@ -749,15 +749,15 @@ public class GameController : MonoBehaviour
     }
 
     /// <summary>
-    /// Counts every unit with canAct set, including bombs and stunned enemies; the enemy phase
-    /// loops until this reaches zero.
+    /// Counts every living unit with canAct set, including bombs and stunned enemies; the enemy
+    /// phase loops until this reaches zero.
     /// </summary>
     private int GetAmountOfUnitsThatCanActThisTurn()
     {
         int count = 0;
         foreach (Unit unit in this.units)
         {
-            if (unit.canAct)
+            if (unit.canAct && !unit.isDead)
             {
                 count++;
             }
@@ -926,7 +926,7 @@ public class GameController : MonoBehaviour
                                     if (enemyToAttack.unitType == Unit.UnitType.enemyMimic)
                                     {
                                         Unit.AbilityType aType = enemyToAttack.GetComponent<AI>().nextAbilityType;
-                                        if (aType == Unit.AbilityType.none || aType == Unit.AbilityType.ranged)
+                                        if (aType == Unit.AbilityType.meele || aType == Unit.AbilityType.ranged)
                                         {
                                             unitAttacked = true;
                                             // canAct is cleared before Attack, so an attacker is

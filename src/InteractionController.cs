@@ -148,7 +148,7 @@ public class InteractionController : MonoBehaviour
 	{
 		if (GC.canTap == true && GC.isPause == false)
 		{
-			if (GC.activeAction != GameController.ActiveAction.leap && GC.activeAction != GameController.ActiveAction.none)
+			if (GC.activeAction != GameController.ActiveAction.leap && GC.activeAction != GameController.ActiveAction.idle)
 			{
 				if (gesture.Phase == ContinuousGesturePhase.Started)
 				{

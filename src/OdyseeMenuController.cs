@@ -136,6 +136,7 @@ public class OdyseeMenuController : MonoBehaviour {
 
     public void Quit(){
 
+        SaveStateManager.Instance.DeleteGameState();
         StartCoroutine(CoQuit());
 
     }

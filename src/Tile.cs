@@ -9,7 +9,10 @@ public class Tile : MonoBehaviour
         floor,
         wall,
         lava,
-        exit
+        exit,
+        normal = floor,
+        ground = floor,
+        empty = floor
     }
 
     public enum SelectionType

@@ -239,9 +239,7 @@ public class UIController : MonoBehaviour {
         switch (GC.activeAction) {
             case GameController.ActiveAction.shield:
                 shieldButtonSprite.SetSprite("buttonGamePressed");
-                // Shield moves its tk2dUIItem transform, while the other cases move their sprite
-                // transform. The reset loop above only restores the sprite transforms.
-                shieldButton.transform.localPosition = new Vector3(shieldButton.transform.localPosition.x, -26, 0);
+                shieldButtonSprite.transform.localPosition = new Vector3(shieldButtonSprite.transform.localPosition.x, -26, 0);
                 shieldButtonSprite.dimensions = new Vector2(295, 188);
                 shieldButtonText.transform.localPosition = new Vector3(0, 6, 0);
                 shieldButtonText.color = new Color32(255, 208, 65, 255);

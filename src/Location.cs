@@ -1,0 +1,5 @@
+// A grid cell the AI picks as its next step.
+public class Location {
+	public int x;
+	public int y;
+}
