@@ -102,7 +102,13 @@ public static class Scenes
 			Obj("TrophyController", typeof(TrophyController), typeof(AndroidHighscoreManager))));
 		Engine.RegisterScene("GameScene", () => {
 			GameObject pool = Obj("Pool", typeof(SpawnPool));
+			GameObject ui = Obj("UIController", typeof(UIController));
 			Build(() => {
+				// The HUD's layout: the pause button at the top, the action buttons in a row at the bottom.
+				string[] row = { "restartButton", "shieldButton", "hookButton", "throwButton", "leapButton" };
+				for (int i = 0; i < row.Length; i++)
+					ui.transform.Find(row[i]).localPosition = i == 0 ? new Vector3(500, 1000, 0) : new Vector3(-640 + 256 * i, -1000, 0);
+				ui.transform.Find("dashButton").localPosition = new Vector3(-384, -1000, 0);
 				SpawnPool spawnPool = pool.GetComponent<SpawnPool>();
 				spawnPool.poolName = "Pool";
 				foreach (var entry in PoolEntries)
@@ -113,7 +119,7 @@ public static class Scenes
 				}
 			}, Cam(), Obj("GameController", typeof(GameController), typeof(GameStateCreator)),
 				Obj("LevelController", typeof(LevelController), typeof(LevelParts)), Obj("SpawnController", typeof(SpawnController)),
-				Obj("UIController", typeof(UIController)), Obj("InteractionController", typeof(InteractionController)),
+				ui, Obj("InteractionController", typeof(InteractionController)),
 				Obj("MovePreviewController", typeof(MovePreviewController)), Obj("LayerManager", typeof(LayerManager)),
 				Obj("OverlayController", typeof(OverlayController)), Obj("TutorialController", typeof(TutorialController)), pool);
 		});

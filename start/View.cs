@@ -43,8 +43,20 @@ public static class View
 		if (AndroidRateUsPopUp.Current != null)
 			s.Append("dialog: " + AndroidRateUsPopUp.Current.title + " - " + AndroidRateUsPopUp.Current.message + "\n  answers: rate remind decline (tap one)\n");
 		GameController gc = GameController.Instance;
+		foreach (TutorialArrow arrow in Engine.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<TutorialArrow>()).Where(a => a != null && a.canPoint))
+			s.Append("arrow: points at " + Target(gc, arrow.transform.position - new Vector3(0, 130, 0)) + "\n");
 		if (gc != null && gc.grid != null && gc.grid[0, 0] != null) s.Append(Board(gc));
 		return s.ToString();
+	}
+
+	/// What a tutorial arrow points at: the nearest button or board tile (it hangs 130 above and bobs 50).
+	static string Target(GameController gc, Vector3 at)
+	{
+		var targets = Engine.Objects.Where(Tappable).Select(o => (name: o.name, pos: o.transform.position)).ToList();
+		if (gc != null && gc.grid != null)
+			for (int x = 0; x < 10; x++)
+				for (int y = 0; y < 10; y++) targets.Add(("tile " + x + " " + y, gc.grid[x, y].transform.position));
+		return targets.OrderBy(t => Vector2.Distance(t.pos, at)).Select(t => t.name).FirstOrDefault();
 	}
 
 	static readonly string Kinds = "player@ shieldS bomb* barellB enemyMeleem enemyArchera enemyBombb enemyRamr enemyHookh enemyWallerw enemyFlyingf enemyBlockerk enemyObstructoro enemyLeaperl enemyMimicx";

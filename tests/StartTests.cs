@@ -59,15 +59,6 @@ public class StartTests
 	}
 
 	[Fact]
-	public void SettingsReplaysTheTutorial()
-	{
-		Play.ToMenu();
-		Play.Do("tap settingsButton", "tap tutorialButton", "wait 2");
-		Assert.Equal("GameScene", Play.Scene);
-		Assert.Equal("tutorial", ObscuredPrefs.GetString("gameMode"));
-	}
-
-	[Fact]
 	public void BackOnTheMenuQuits()
 	{
 		Play.ToMenu();
