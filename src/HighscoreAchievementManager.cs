@@ -24,6 +24,14 @@ public class HighscoreAchievementManager : MonoBehaviour {
 		DontDestroyOnLoad(gameObject);
 	}
 
+	// Auto-login: a player who signed in before and did not log out is signed in again at launch,
+	// so the result screen's upload (authBefore set, auto-login on) reaches the board.
+	void Start () {
+		if (CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetBool("authBefore") && !CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetBool("androidDisableAutoLogin")) {
+			GooglePlayConnection.Instance.Connect();
+		}
+	}
+
 	// TrophyScene reads the normal board by this id too.
 	public static string GetBoardId (ScoreType type) {
 		return "leaderboard_" + type.ToString();

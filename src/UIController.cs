@@ -397,10 +397,10 @@ public class UIController : MonoBehaviour {
     }
 
     void ToggleThrow() {
-        // The hasShield check here prevents selecting throw without the shield. The leap positions
-        // are hidden even in tutorial step 22, unlike shield and hook.
+        // The hasShield check here prevents selecting throw without the shield. As with shield and
+        // hook, the leap positions stay in tutorial step 22.
         if (GC.canTap && !GC.isPause && GC.player.hasShield) {
-            if (GC.activeAction == GameController.ActiveAction.leap) {
+            if (GC.activeAction == GameController.ActiveAction.leap && !(CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetString("gameMode") == "tutorial" && GC.tutorialController.tutorialStep == 22)) {
                 GC.interactionController.ToggleLeapPositions(false);
             }
 

@@ -14,7 +14,8 @@ public static class Finger
 			AndroidRateUsPopUp.Current.Answer(new[] { AndroidDialogResult.RATED, AndroidDialogResult.REMIND, AndroidDialogResult.DECLINED }[System.Array.IndexOf(answers, name)]);
 			return "";
 		}
-		GameObject button = Engine.Objects.FirstOrDefault(o => o.name == name && View.Tappable(o));
+		// Of buttons with the same name, the touch hits the one nearest the camera (a popup over a screen).
+		GameObject button = Engine.Objects.Where(o => o.name == name && View.Tappable(o)).OrderBy(o => o.transform.position.z).FirstOrDefault();
 		if (button == null) return "no button " + name + " to tap\n";
 		button.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
 		Engine.ReleaseMouse();

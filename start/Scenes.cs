@@ -115,6 +115,8 @@ public static class Scenes
 				{
 					GameObject prefab = Prefab(entry.name, entry.root);
 					foreach (string clip in entry.clips ?? new string[0]) Child(prefab, clip, typeof(GAFMovieClip));
+					// The last floor's chest carries its particle (LevelController, GameStateCreator look it up).
+					if (entry.name == "chest") Child(prefab, "chestParticle", typeof(SortingLayerExposed));
 					spawnPool.AddPrefab(prefab.transform);
 				}
 			}, Cam(), Obj("GameController", typeof(GameController), typeof(GameStateCreator)),
@@ -211,7 +213,8 @@ public static class Scenes
 	static Component Part(Component owner, string name, Type t)
 	{
 		if (held.TryGetValue(t, out Component c)) return c;
-		Component own = owner.GetComponent(t);
+		// A scroll list's content is a child holding the rows (DailyResultMenuController hides it on close).
+		Component own = t == typeof(Transform) && name == "content" ? null : owner.GetComponent(t);
 		if (own != null) return own;
 		if (t.Assembly == typeof(GameController).Assembly && !ChildParts.Contains(t)) return null;
 		GameObject child = Child(owner.gameObject, name, t);

@@ -14,6 +14,9 @@ public static class View
 	{
 		if (!o.activeInHierarchy) return false;
 		Vector3 p = o.transform.position;
+		// The rows of a scroll list are on screen while the list is: the player scrolls to them.
+		for (Transform t = o.transform; t.parent != null; t = t.parent)
+			if (t.GetComponent<ResultItemController>() != null) { p = t.parent.position; break; }
 		if (Mathf.Abs(p.x) > 1450 || Mathf.Abs(p.y) > 1450) return false;
 		for (Transform t = o.transform; t != null; t = t.parent)
 			if (t.localScale.x == 0 || t.localScale.y == 0) return false;
@@ -39,7 +42,9 @@ public static class View
 			if (input != null) s.Append("  " + o.name + " (text input): " + input.Text + "\n");
 		}
 		s.Append("buttons: " + string.Join(" ", Engine.Objects.Where(Tappable).Select(o => o.name).Distinct()) + "\n");
+		// The stand-in's share sheet answers at once, so it is shown once and is then gone.
 		if (AndroidSocialGate.LastShareText != null) s.Append("share sheet: " + AndroidSocialGate.LastShareText + (AndroidSocialGate.LastShareHadPicture ? " (with a picture)" : " (no picture)") + "\n");
+		AndroidSocialGate.LastShareText = null;
 		if (AndroidRateUsPopUp.Current != null)
 			s.Append("dialog: " + AndroidRateUsPopUp.Current.title + " - " + AndroidRateUsPopUp.Current.message + "\n  answers: rate remind decline (tap one)\n");
 		GameController gc = GameController.Instance;

@@ -24,6 +24,7 @@ namespace GameServer
         HttpListener listener;
 
         public int Port { get; private set; }
+        public Func<DateTime> Clock = () => DateTime.UtcNow;
 
         public Server(int port) { Port = port; }
 
@@ -72,7 +73,7 @@ namespace GameServer
                 var query = ParseQuery(q < 0 ? "" : raw.Substring(q + 1));
 
                 if (path.EndsWith(".png", StringComparison.OrdinalIgnoreCase)) { status = 404; body = "not found"; }
-                else if (path.EndsWith("/time.php")) body = DateTime.UtcNow.ToString("ddMMyyyyHHmmss", CultureInfo.InvariantCulture);
+                else if (path.EndsWith("/time.php")) body = Clock().ToString("ddMMyyyyHHmmss", CultureInfo.InvariantCulture);
                 else if (path.EndsWith("/Daily/getID.php")) body = Interlocked.Increment(ref lastId).ToString();
                 else if (path.EndsWith("/Daily/uploadDailyScore.php")) body = Upload(query["info"]);
                 else if (path.EndsWith("/Daily/displayDailyScores.php"))
