@@ -104,11 +104,12 @@ public static class Scenes
 			GameObject pool = Obj("Pool", typeof(SpawnPool));
 			GameObject ui = Obj("UIController", typeof(UIController));
 			Build(() => {
-				// The HUD's layout: the pause button at the top, the action buttons in a row at the bottom.
+				// The HUD's layout: the pause button at the top, the action buttons in a row at the bottom (dash off screen until the shield is thrown).
 				string[] row = { "restartButton", "shieldButton", "hookButton", "throwButton", "leapButton" };
 				for (int i = 0; i < row.Length; i++)
 					ui.transform.Find(row[i]).localPosition = i == 0 ? new Vector3(500, 1000, 0) : new Vector3(-640 + 256 * i, -1000, 0);
-				ui.transform.Find("dashButton").localPosition = new Vector3(-384, -1000, 0);
+				ui.transform.Find("dashButton").localPosition = new Vector3(-3000, -1000, 0);
+				foreach (tk2dUIItem button in ui.GetComponentsInChildren<tk2dUIItem>(true)) button.gameObject.tag = "button";
 				SpawnPool spawnPool = pool.GetComponent<SpawnPool>();
 				spawnPool.poolName = "Pool";
 				foreach (var entry in PoolEntries)
