@@ -846,6 +846,8 @@ public class GameController : MonoBehaviour
                     {
                         yield return null;
                     }
+                    // A dash ends with the hero's move, so he pushes again when pushed later.
+                    this.player.isDashing = false;
                     base.StartCoroutine(this.CoNextTurn());
                 }
                 else
