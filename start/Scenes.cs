@@ -118,6 +118,8 @@ public static class Scenes
 					foreach (string clip in entry.clips ?? new string[0]) Child(prefab, clip, typeof(GAFMovieClip));
 					// The last floor's chest carries its particle (LevelController, GameStateCreator look it up).
 					if (entry.name == "chest") Child(prefab, "chestParticle", typeof(SortingLayerExposed));
+					// A tile's collider is off until a leap offers the tile (Tile.ToggleSelectionSprite).
+					if (entry.name == "Tile") prefab.GetComponent<Tile>().boxCollider.enabled = false;
 					spawnPool.AddPrefab(prefab.transform);
 				}
 			}, Cam(), Obj("GameController", typeof(GameController), typeof(GameStateCreator)),

@@ -76,7 +76,8 @@ public static class View
 			return u.isStunned ? char.ToUpper(c) : c;
 		}
 		if (t.isHighlighted) return '+';
-		if (t.isExit) return t.isExitLocked ? 'X' : 'O';
+		// The game opens the exit by its sprite alone (GameController.CoMovePlayerToExit).
+		if (t.isExit) return t.sprite.CurrentSprite.name.StartsWith("tileExitOpen") ? 'O' : 'X';
 		if (t.hasRune) return "^v<>"[(int)t.runeDir];
 		switch (t.type)
 		{
