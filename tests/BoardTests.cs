@@ -10,13 +10,6 @@ public class BoardTests
 {
 	static GameController GC => GameController.Instance;
 
-	/// A normal (or expert) run from the main menu, at its first player turn.
-	static string NewRun(string mode = "normal")
-	{
-		Play.ToMenu();
-		return Play.Do("tap " + mode + "Button", "wait 4", "show");
-	}
-
 	/// The board's ten rows as `show` prints them.
 	static string[] Rows(string shown)
 	{
@@ -83,7 +76,7 @@ public class BoardTests
 	[Fact]
 	public void ANormalRunStartsOnDepthOneOfTenWithThreeHeartsFourRoomPartsAndALockedExit()
 	{
-		string shown = NewRun();
+		string shown = Play.NewRun();
 		Assert.Contains("depthText: 1/10", shown);
 		Assert.Contains("health 3  depth 1/10", shown);
 		Assert.Contains("(your move)", shown);
@@ -104,35 +97,25 @@ public class BoardTests
 	[Fact]
 	public void AnExpertRunHasOneHeartAndCountsItsDepthsSevenToSeventeenAsOneToEleven()
 	{
-		string shown = NewRun("expert");
+		string shown = Play.NewRun("expert");
 		Assert.Contains("depthText: 1/10", shown);
 		Assert.Contains("health 1  depth 7/17", shown);
 		Assert.Equal(7 + 3, Count(shown, "mabrhwfklo"));
-		string next = ClearFloor();
+		string next = Play.ClearFloor();
 		Assert.Contains("depthText: 2/10", next);
 		Assert.Contains("health 1  depth 8/17", next);
 		Assert.Equal(8 + 3, Count(next, "mabrhwfklo"));
 		GC.depth = 16;
-		string last = ClearFloor();
+		string last = Play.ClearFloor();
 		Assert.Contains("depthText: 11/10", last);
 		Assert.Contains("health 1  depth 17/17", last);
 		Assert.NotNull(GC.chest);
 	}
 
-	/// Every enemy falls by the game's own kill, then the hero makes a move and the turn loop finds him alone.
-	static string ClearFloor()
-	{
-		foreach (Unit u in GC.units.Where(u => u.isEnemy).ToList()) GC.StartCoroutine(GC.CoKillUnit(u, Unit.DeathType.melee));
-		Play.Do("tap hookButton");
-		foreach (string d in new[] { "left", "right", "up", "down" })
-			if (GC.canTap) Play.Do("drag " + d + " 1");
-		return Play.Do("wait 6", "show");
-	}
-
 	[Fact]
 	public void TheHudChoosesEachActionAndARefusedOneDoesNothing()
 	{
-		string start = NewRun();
+		string start = Play.NewRun();
 		// The seeded first floor: the hero at 8,6 above a spike wall, a ram at 9,3, a bomber at 4,2.
 		Assert.Equal('@', At(start, 8, 6));
 		string refused = Play.Do("tap shieldButton", "drag down 1", "show");
@@ -228,7 +211,7 @@ public class BoardTests
 		Play.Launch();
 		Assert.Equal("tutorial", ObscuredPrefs.GetString("gameMode"));
 		Assert.Equal("empty", ObscuredPrefs.GetString("gameState"));
-		NewRun();
+		Play.NewRun();
 		string first = ObscuredPrefs.GetString("gameState");
 		int Hero(string json) { return JsonConvert.DeserializeObject<GameState>(json).tiles.FindIndex(t => t.hasUnit && t.unitType == (int)Unit.UnitType.player); }
 		Assert.Equal(GC.player.y * 10 + GC.player.x, Hero(first));
@@ -374,7 +357,7 @@ public class BoardTests
 	[Fact]
 	public void TheChainMeterFillsToThreeThenCountsChainedKills()
 	{
-		NewRun();
+		Play.NewRun();
 		for (int i = 0; i < 5; i++) GC.AddChainMeter(true, Vector3.zero);
 		Assert.Equal(3, GC.killChain);
 		Assert.Equal(2, GC.chainedKills);

@@ -12,15 +12,6 @@ public class EndOfRunTests
 {
 	static GameController GC => GameController.Instance;
 
-	/// A normal (or expert) run from the main menu, at its first player turn.
-	static string NewRun(string mode = "normal")
-	{
-		Play.ToMenu();
-		AndroidSocialGate.LastShareText = null;
-		AndroidRateUsPopUp.Current = null;
-		return Play.Do("tap " + mode + "Button", "wait 4", "show");
-	}
-
 	/// The board, health, depth and chain as the start prints them.
 	static string Board(string shown) { return shown.Substring(shown.IndexOf("board")); }
 
@@ -52,7 +43,7 @@ public class EndOfRunTests
 	[Fact]
 	public void DeathOffersOneRetryThatRestoresTheFloor()
 	{
-		string start = Board(NewRun());
+		string start = Board(Play.NewRun());
 		string offer = Die();
 		Assert.Contains("headerText: Fallen!", offer);
 		Assert.Contains("okButton noButton", offer);
@@ -68,7 +59,7 @@ public class EndOfRunTests
 	[Fact]
 	public void TheRetryIsKeptWithTheSavedRun()
 	{
-		NewRun();
+		Play.NewRun();
 		Die();
 		Play.Do("tap okButton", "wait 2");
 		Play.Launch(false);
@@ -80,7 +71,7 @@ public class EndOfRunTests
 	[Fact]
 	public void NoShowsTheResultWhoseRetryAndQuitWork()
 	{
-		NewRun();
+		Play.NewRun();
 		ObscuredPrefs.SetBool("androidDisableAutoLogin", true);
 		Die();
 		string result = Play.Do("tap noButton", "wait 2", "show");
@@ -103,27 +94,15 @@ public class EndOfRunTests
 		Assert.Equal(2, Highscores("normal").Count);
 	}
 
-	/// Clears the floor with the game's own kill, then makes a move so the enemy phase finds the hero alone.
-	static string ClearFloor()
-	{
-		foreach (Unit u in GC.units.Where(u => u != GC.player).ToList()) GC.StartCoroutine(GC.CoKillUnit(u, Unit.DeathType.melee));
-		Play.Do("wait 1");
-		if (GC.activeAction != GameController.ActiveAction.shield) Play.Do("tap shieldButton");
-		int x = GC.player.x, y = GC.player.y;
-		foreach (string d in new[] { "left", "right", "up", "down" })
-			if (GC.player.x == x && GC.player.y == y) Play.Do("drag " + d + " 1");
-		return Play.Do("wait 6", "show");
-	}
-
 	[Fact]
 	public void ClearingTheLastDepthWins()
 	{
-		NewRun();
+		Play.NewRun();
 		ObscuredPrefs.SetBool("androidDisableAutoLogin", true);
 		GC.depth = GC.maxDepth - 1;
-		Assert.Contains("health 3  depth 10/10", ClearFloor());
+		Assert.Contains("health 3  depth 10/10", Play.ClearFloor());
 		Assert.NotNull(GC.chest);
-		string result = ClearFloor();
+		string result = Play.ClearFloor();
 		Assert.Contains("resultHeaderText: Victory!", result);
 		Assert.Contains("resultText: You fought through every floor and found the Golden Fleece.", result);
 		Assert.Contains("playerText: Found the Golden Fleece", result);
@@ -133,7 +112,7 @@ public class EndOfRunTests
 	[Fact]
 	public void CombinedScoreAndTheLocalTopTenPerMode()
 	{
-		NewRun();
+		Play.NewRun();
 		ObscuredPrefs.SetBool("androidDisableAutoLogin", true);
 		var old = new Highscores { scores = Enumerable.Range(1, 10).Select(d => new Score(1, d, 3, int.Parse("1" + d + "003"), "melee")).ToList() };
 		ObscuredPrefs.SetString("highscoresnormal", JsonConvert.SerializeObject(old));
@@ -160,7 +139,7 @@ public class EndOfRunTests
 	[Fact]
 	public void AfterAResultTheScoreIsUploadedOrALoginAsked()
 	{
-		NewRun();
+		Play.NewRun();
 		GC.depth = 3;
 		GC.DisplayResultMenu(false);
 		Assert.Equal(1, Count<LoginRequestMenuController>());
@@ -179,7 +158,7 @@ public class EndOfRunTests
 	[Fact]
 	public void TheLoginRequestCanBeClosedOrSubmitTheScore()
 	{
-		NewRun();
+		Play.NewRun();
 		Die();
 		string asked = Play.Do("tap noButton", "wait 2", "show");
 		Assert.Contains("descText: Sign in to Google Play to put this score on the leaderboard.", asked);
@@ -204,7 +183,7 @@ public class EndOfRunTests
 		server.Start();
 		try
 		{
-			NewRun();
+			Play.NewRun();
 			Engine.ServerBase = "http://127.0.0.1:" + server.Port;
 			ObscuredPrefs.SetBool("androidDisableAutoLogin", true);
 			Die();
@@ -218,7 +197,7 @@ public class EndOfRunTests
 	[Fact]
 	public void TheRatePromptComesOnTheThirtiethResult()
 	{
-		NewRun();
+		Play.NewRun();
 		ObscuredPrefs.SetBool("androidDisableAutoLogin", true);
 		ObscuredPrefs.SetInt("rateCounter", 29);
 		Die();
@@ -240,7 +219,7 @@ public class EndOfRunTests
 	[Fact]
 	public void PauseBlocksActionsAndItsTogglesStopTheGameMusic()
 	{
-		NewRun();
+		Play.NewRun();
 		string paused = Play.Do("tap restartButton", "show");
 		Assert.True(GC.isPause);
 		Assert.Contains("quitButtonText: Quit", paused);
@@ -267,7 +246,7 @@ public class EndOfRunTests
 	[Fact]
 	public void BackClosesPauseElseOpensItElseQuitsFromAResultOrTheOdyseePanel()
 	{
-		NewRun();
+		Play.NewRun();
 		Play.Do("back");
 		Assert.True(GC.isPause);
 		Play.Do("back");
@@ -286,7 +265,7 @@ public class EndOfRunTests
 	[Fact]
 	public void ContinueResumesTheSavedRunOrDeletesIt()
 	{
-		NewRun("expert");
+		Play.NewRun("expert");
 		string played = Play.Do("tap shieldButton", "drag down 2", "wait 3", "show");
 		Assert.Contains("depthText: 1/10", played);
 		string offer = Play.Launch(false);
@@ -307,7 +286,7 @@ public class EndOfRunTests
 	[Fact]
 	public void EveryUnitKindComesBackFromASavedRun()
 	{
-		NewRun();
+		Play.NewRun();
 		Play.Do("tap shieldButton", "drag down 2", "wait 3");
 		GameState state = JsonConvert.DeserializeObject<GameState>(ObscuredPrefs.GetString("gameState"));
 		foreach (TileData t in state.tiles) t.hasUnit = false;

@@ -33,6 +33,26 @@ public static class Play
 		return Launch(false);
 	}
 
+	/// A normal (or expert) run from the main menu, at its first player turn.
+	public static string NewRun(string mode = "normal")
+	{
+		ToMenu();
+		AndroidNative.AndroidSocialGate.LastShareText = null;
+		AndroidNative.AndroidRateUsPopUp.Current = null;
+		return Do("tap " + mode + "Button", "wait 4", "show");
+	}
+
+	/// Every enemy falls by the game's own kill, then the hero makes a move and the turn loop finds him alone.
+	public static string ClearFloor()
+	{
+		GameController gc = GameController.Instance;
+		foreach (Unit u in gc.units.Where(u => u.isEnemy).ToList()) gc.StartCoroutine(gc.CoKillUnit(u, Unit.DeathType.melee));
+		Do("tap hookButton");
+		foreach (string d in new[] { "left", "right", "up", "down" })
+			if (gc.canTap) Do("drag " + d + " 1");
+		return Do("wait 6", "show");
+	}
+
 	public static string Do(params string[] lines)
 	{
 		return string.Concat(lines.Select(Commands.Run));
