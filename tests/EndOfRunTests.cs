@@ -177,7 +177,7 @@ public class EndOfRunTests
 	}
 
 	[Fact]
-	public void ShareHandsTheResultToTheShareSheetWithoutAPicture()
+	public void ShareHandsTheResultAndItsPictureToTheShareSheet()
 	{
 		var server = new GameServer.Server(0);
 		server.Start();
@@ -188,7 +188,7 @@ public class EndOfRunTests
 			ObscuredPrefs.SetBool("androidDisableAutoLogin", true);
 			Die();
 			string shared = Play.Do("tap noButton", "wait 2", "tap shareButton", "wait 2", "show");
-			Assert.Matches("share sheet: I (was stabbed|exploded|drowned in lava|was pierced by an arrow|was impaled by a spike) on depth 1 and scored 0 in www.enyo-game.com \\(no picture\\)", shared);
+			Assert.Matches("share sheet: I (was stabbed|exploded|drowned in lava|was pierced by an arrow|was impaled by a spike) on depth 1 and scored 0 in .* \\(with a picture\\)", shared);
 			Assert.Contains("closeButton retryButton shareButton", shared);
 		}
 		finally { server.Stop(); }

@@ -1,4 +1,4 @@
-// Stand-in for the game's web server: server time, player ids, daily score upload and the day's score list.
+// Stand-in for the game's web server: server time, player ids, daily score upload, the day's score list and a blank placeholder for the share pictures.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -16,6 +16,8 @@ namespace GameServer
     {
         const string Key = "YOUR_32_CHARACTER_ENCRYPTION_KEY";
         const string IV = "YOUR_32_CHARACTER_ENCRYPTION_IV_";
+        // The share pictures: one blank 16x16 PNG placeholder for every picture path.
+        static readonly byte[] BlankPicture = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAABAAAAAQCAIAAACQkWg2AAAAFElEQVR42mP4TyJgGNUwqmH4agAAr639H23ooMoAAAAASUVORK5CYII=");
 
         class Entry { public int result, depth, score, combinedScore; public string deathtype, playername; }
 
@@ -65,6 +67,7 @@ namespace GameServer
         {
             int status = 200;
             string body, type = "text/plain";
+            byte[] bytes = null;
             try
             {
                 string raw = ctx.Request.RawUrl;
@@ -72,7 +75,7 @@ namespace GameServer
                 string path = q < 0 ? raw : raw.Substring(0, q);
                 var query = ParseQuery(q < 0 ? "" : raw.Substring(q + 1));
 
-                if (path.EndsWith(".png", StringComparison.OrdinalIgnoreCase)) { status = 404; body = "not found"; }
+                if (path.EndsWith(".png", StringComparison.OrdinalIgnoreCase)) { bytes = BlankPicture; body = null; type = "image/png"; }
                 else if (path.EndsWith("/time.php")) body = Clock().ToString("ddMMyyyyHHmmss", CultureInfo.InvariantCulture);
                 else if (path.EndsWith("/Daily/getID.php")) body = Interlocked.Increment(ref lastId).ToString();
                 else if (path.EndsWith("/Daily/uploadDailyScore.php")) body = Upload(query["info"]);
@@ -85,9 +88,9 @@ namespace GameServer
             }
             catch (Exception e) { status = 400; body = e.Message; }
 
-            var bytes = Encoding.UTF8.GetBytes(body);
+            bytes = bytes ?? Encoding.UTF8.GetBytes(body);
             ctx.Response.StatusCode = status;
-            ctx.Response.ContentType = type + "; charset=utf-8";
+            ctx.Response.ContentType = body == null ? type : type + "; charset=utf-8";
             ctx.Response.ContentLength64 = bytes.Length;
             ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
             ctx.Response.Close();
