@@ -92,12 +92,11 @@ public class DailyController : MonoBehaviour
             WWW servertime = new WWW(url);
             yield return servertime;
 
-            if (servertime.error == null && !string.IsNullOrEmpty(servertime.text))
+            // The server text must be 14 digits, day-month-year-hour-minute-second, around which
+            // whitespace is ignored; anything else is shown as the server error.
+            System.DateTime serverTime;
+            if (servertime.error == null && !string.IsNullOrEmpty(servertime.text) && System.DateTime.TryParseExact(servertime.text.Trim(), "ddMMyyyyHHmmss", null, System.Globalization.DateTimeStyles.None, out serverTime))
             {
-                // The server text must be exactly 14 digits, day-month-year-hour-minute-second;
-                // anything else makes ParseExact throw and the coroutine stops without showing an
-                // error.
-                System.DateTime serverTime = System.DateTime.ParseExact(servertime.text, "ddMMyyyyHHmmss", null);
                 System.DateTime localTime = serverTime.ToLocalTime();
 
                 // An empty stored time means no run has been recorded yet; the time is saved

@@ -536,7 +536,8 @@ public class LevelController : MonoBehaviour {
             for (int i = 0; i < GC.gridWidth; i++) {
                 if (GC.grid[i, j].type == Tile.Type.floor && !GC.grid[i, j].hasRune && GC.grid[i, j].unit == null) {
 
-                    float tileDist = Vector2.Distance(new Vector2(GC.grid[i, j].transform.localPosition.x, GC.grid[i, j].transform.localPosition.y), new Vector2(GC.player.transform.localPosition.x, GC.player.transform.localPosition.y));
+                    // Measured to the hero's tile: he still waits 3000 above it until the drop below.
+                    float tileDist = Vector2.Distance(new Vector2(GC.grid[i, j].transform.localPosition.x, GC.grid[i, j].transform.localPosition.y), new Vector2(GC.grid[GC.player.x, GC.player.y].transform.localPosition.x, GC.grid[GC.player.x, GC.player.y].transform.localPosition.y));
                     if (tileDist > dist) {
                         dist = tileDist;
                         tileToSpawn = GC.grid[i, j];

@@ -90,7 +90,7 @@ public class MoveUnit : MonoBehaviour
                             }
                             else
                             {
-                                hasStoppedMoving = CheckNextTileForType(unit.x, unit.y - 1, dir, i);
+                                hasStoppedMoving = CheckNextTileForType(unit.x, unit.y - 1, dir, i, startingPower);
                             }
                         }
                         else
@@ -107,7 +107,7 @@ public class MoveUnit : MonoBehaviour
                             }
                             else
                             {
-                                hasStoppedMoving = CheckNextTileForType(unit.x, unit.y + 1, dir, i);
+                                hasStoppedMoving = CheckNextTileForType(unit.x, unit.y + 1, dir, i, startingPower);
                             }
                         }
                         else
@@ -124,7 +124,7 @@ public class MoveUnit : MonoBehaviour
                             }
                             else
                             {
-                                hasStoppedMoving = CheckNextTileForType(unit.x - 1, unit.y, dir, i);
+                                hasStoppedMoving = CheckNextTileForType(unit.x - 1, unit.y, dir, i, startingPower);
                             }
                         }
                         else
@@ -141,7 +141,7 @@ public class MoveUnit : MonoBehaviour
                             }
                             else
                             {
-                                hasStoppedMoving = CheckNextTileForType(unit.x + 1, unit.y, dir, i);
+                                hasStoppedMoving = CheckNextTileForType(unit.x + 1, unit.y, dir, i, startingPower);
                             }
                         }
                         else
@@ -474,8 +474,8 @@ public class MoveUnit : MonoBehaviour
                 GC.uiController.ToggleDashButton(false);
                 GC.uiController.UpdateButtonUI();
                 GC.uiController.ToggleActiveButton();
-                // This branch neither removes the shield from GC.units nor clears the player's
-                // grid tile.
+                // The shield leaves GC.units and its tile; the player keeps his.
+                GC.units.Remove(unit);
                 PoolManager.Pools["Pool"].Despawn(unit.transform, PoolManager.Pools["Pool"].transform);
             }
             else if (unitToCheck.unitType == Unit.UnitType.shield && unit.unitType == Unit.UnitType.player)
@@ -488,7 +488,9 @@ public class MoveUnit : MonoBehaviour
                 GC.uiController.UpdateButtonUI();
                 GC.uiController.ToggleActiveButton();
                 // The moving player takes the shield's tile. Both tiles are cleared first, then
-                // only the target is filled, so the player's old tile is left empty.
+                // only the target is filled, so the player's old tile is left empty. The shield
+                // leaves GC.units.
+                GC.units.Remove(unitToCheck);
                 PoolManager.Pools["Pool"].Despawn(unitToCheck.transform, PoolManager.Pools["Pool"].transform);
 
                 var oldUnitToCheckX = unitToCheck.x;
@@ -557,7 +559,7 @@ public class MoveUnit : MonoBehaviour
     /// Returns true when this step ends the move. Floor without a rune, and lava while flying,
     /// return false so the loop goes on.
     /// </summary>
-    private bool CheckNextTileForType(int x, int y, Unit.MoveDir dir, int power)
+    private bool CheckNextTileForType(int x, int y, Unit.MoveDir dir, int power, int startingPower)
     {
         //check tile type and act accordingly
         Tile tileToCheck = GC.grid[x, y];
@@ -593,7 +595,7 @@ public class MoveUnit : MonoBehaviour
                                 power--;
                             }
                             hasStoppedMoving = true;
-                            StartCoroutine(CoMoveUnitByRune(tileToCheck, dir, power));
+                            StartCoroutine(CoMoveUnitByRune(tileToCheck, dir, power, startingPower));
                             StartCoroutine(tileToCheck.GetComponent<RuneTile>().CoSwitch());
                         }
                     }
@@ -604,7 +606,7 @@ public class MoveUnit : MonoBehaviour
                             power--;
                         }
                         hasStoppedMoving = true;
-                        StartCoroutine(CoMoveUnitByRune(tileToCheck, dir, power));
+                        StartCoroutine(CoMoveUnitByRune(tileToCheck, dir, power, startingPower));
                         StartCoroutine(tileToCheck.GetComponent<RuneTile>().CoSwitch());
                     }
                 }
@@ -740,7 +742,7 @@ public class MoveUnit : MonoBehaviour
     /// The rune direction is cast straight to MoveDir, so the two enums must list their values in
     /// the same order.
     /// </summary>
-    private IEnumerator CoMoveUnitByRune(Tile tile, Unit.MoveDir dir, int power)
+    private IEnumerator CoMoveUnitByRune(Tile tile, Unit.MoveDir dir, int power, int startingPower)
     {
         yield return new WaitForSeconds(0.2f);
 
@@ -751,41 +753,41 @@ public class MoveUnit : MonoBehaviour
                 {
                     // Power doubles only when the rune points the way the unit was already moving.
                     // Any other rune direction keeps the power unchanged.
-                    StartCoroutine(CoMove((Unit.MoveDir)tile.runeDir, power * 2));
+                    StartCoroutine(CoMove((Unit.MoveDir)tile.runeDir, power * 2, startingPower));
                 }
                 else
                 {
-                    StartCoroutine(CoMove((Unit.MoveDir)tile.runeDir, power));
+                    StartCoroutine(CoMove((Unit.MoveDir)tile.runeDir, power, startingPower));
                 }
                 break;
             case Unit.MoveDir.down:
                 if (tile.runeDir == Tile.RuneDir.down)
                 {
-                    StartCoroutine(CoMove((Unit.MoveDir)tile.runeDir, power * 2));
+                    StartCoroutine(CoMove((Unit.MoveDir)tile.runeDir, power * 2, startingPower));
                 }
                 else
                 {
-                    StartCoroutine(CoMove((Unit.MoveDir)tile.runeDir, power));
+                    StartCoroutine(CoMove((Unit.MoveDir)tile.runeDir, power, startingPower));
                 }
                 break;
             case Unit.MoveDir.left:
                 if (tile.runeDir == Tile.RuneDir.left)
                 {
-                    StartCoroutine (CoMove((Unit.MoveDir)tile.runeDir, power * 2));
+                    StartCoroutine (CoMove((Unit.MoveDir)tile.runeDir, power * 2, startingPower));
                 }
                 else
                 {
-                    StartCoroutine (CoMove((Unit.MoveDir)tile.runeDir, power));
+                    StartCoroutine (CoMove((Unit.MoveDir)tile.runeDir, power, startingPower));
                 }
                 break;
             case Unit.MoveDir.right:
                 if (tile.runeDir == Tile.RuneDir.right)
                 {
-                    StartCoroutine (CoMove((Unit.MoveDir)tile.runeDir, power * 2));
+                    StartCoroutine (CoMove((Unit.MoveDir)tile.runeDir, power * 2, startingPower));
                 }
                 else
                 {
-                    StartCoroutine (CoMove((Unit.MoveDir)tile.runeDir, power));
+                    StartCoroutine (CoMove((Unit.MoveDir)tile.runeDir, power, startingPower));
                 }
                 break;
         }

@@ -138,6 +138,7 @@ public class RetryMenuController : MonoBehaviour
     public void Display()
     {
         StartCoroutine(CoToggle(true));
+        StartCoroutine(CoTimer());
     }
     /// <summary>
     /// actionTaken stops the timer from calling No after the player has already chosen.

@@ -133,9 +133,10 @@ public class SpawnController : MonoBehaviour
 
                 if(GC.grid[j, i].type == Tile.Type.normal && GC.grid[j, i].unit == null){
                     // The distance uses local positions, not grid steps, so the 250 threshold
-                    // depends on the tile spacing in GC.gridXPos and GC.gridYPos.
-                    float dist = Vector2.Distance(new Vector2(GC.grid[j, i].transform.localPosition.x, GC.grid[j, i].transform.localPosition.y), new Vector2(GameController.Instance.player.transform.localPosition.x,
-                        GameController.Instance.player.transform.localPosition.y));
+                    // depends on the tile spacing in GC.gridXPos and GC.gridYPos. It is taken to
+                    // the player's tile, as the player still waits 3000 above it.
+                    float dist = Vector2.Distance(new Vector2(GC.grid[j, i].transform.localPosition.x, GC.grid[j, i].transform.localPosition.y), new Vector2(GC.grid[GC.player.x, GC.player.y].transform.localPosition.x,
+                        GC.grid[GC.player.x, GC.player.y].transform.localPosition.y));
 
                     float _minDist = 250;
 
@@ -487,7 +488,7 @@ public class SpawnController : MonoBehaviour
                 _xIndex = 0;
                 _yIndex = 0;
 
-                if(ObscuredPrefs.GetString("gameMode") == "daily"){
+                if(ObscuredPrefs.GetString("gameMode") == "daily" || ObscuredPrefs.GetString("gameMode") == "odysee"){
                     _spawnIndex = GC.seededRand.Next(0, candidateTiles.Count);
                 }
 

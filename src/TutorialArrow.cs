@@ -12,12 +12,14 @@ public class TutorialArrow : MonoBehaviour {
 	public bool canPoint;
 
 	private void Awake() {
-		// One enumerator is created per instance and reused by every PointTo.
 		pointRoutine = CoPoint();
 	}
 
+	// Each PointTo stops the last bounce and starts a new one from its first cycle.
 	public void PointTo() {
 		canPoint = true;
+		StopCoroutine(pointRoutine);
+		pointRoutine = CoPoint();
 		StartCoroutine(pointRoutine);
 		sprite.SortingOrder = GameController.Instance.layerManager.GetNextHighestSortingLayer();
 	}
@@ -25,6 +27,7 @@ public class TutorialArrow : MonoBehaviour {
 	private void OnDespawned() {
 		canPoint = false;
 		StopCoroutine(pointRoutine);
+		transform.DOKill();
 	}
 
 	public IEnumerator CoPoint() {

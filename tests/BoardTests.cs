@@ -84,6 +84,10 @@ public class BoardTests
 		Assert.Equal(1 + 3, Count(shown, "mabrhwfklo"));
 		Assert.Equal(1, Count(shown, "X"));
 		Assert.Equal(0, Count(shown, "O"));
+		// The exit is the plain floor farthest from the hero.
+		Unit hero = GC.player;
+		int Far(Tile t) { return (t.x - hero.x) * (t.x - hero.x) + (t.y - hero.y) * (t.y - hero.y); }
+		Assert.Equal(GC.grid.Cast<Tile>().Where(t => t.type == Tile.Type.floor && !t.hasRune).Max(Far), Far(GC.levelController.exit));
 		// Each 5x5 quarter of the board is one of the level parts, four different ones.
 		var parts = GC.levelController.levelParts.levelParts;
 		int Code(Tile t) { return t.isSpikeWall ? 3 : t.type == Tile.Type.wall ? 1 : t.type == Tile.Type.lava ? 2 : t.hasRune ? 4 : 0; }
@@ -105,6 +109,8 @@ public class BoardTests
 		Assert.Contains("depthText: 2/10", next);
 		Assert.Contains("health 1  depth 8/17", next);
 		Assert.Equal(8 + 3, Count(next, "mabrhwfklo"));
+		// No enemy is placed beside the hero.
+		Assert.DoesNotContain(GC.units, u => u.isEnemy && System.Math.Abs(u.x - GC.player.x) <= 1 && System.Math.Abs(u.y - GC.player.y) <= 1);
 		GC.depth = 16;
 		string last = Play.ClearFloor();
 		Assert.Contains("depthText: 11/10", last);
@@ -116,35 +122,38 @@ public class BoardTests
 	public void TheHudChoosesEachActionAndARefusedOneDoesNothing()
 	{
 		string start = Play.NewRun();
-		// The seeded first floor: the hero at 8,6 above a spike wall, a ram at 9,3, a bomber at 4,2.
+		// The seeded first floor: the hero at 8,6 above a spike wall, a ram at 7,3, a bomber at 3,2.
 		Assert.Equal('@', At(start, 8, 6));
+		Vector3 shieldButtonAt = GC.uiController.shieldButton.transform.localPosition;
 		string refused = Play.Do("tap shieldButton", "drag down 1", "show");
 		Assert.Contains("action shield  (your move)", refused);
 		Assert.Equal(Rows(start), Rows(refused));
 
 		string ring = Play.Do("tap leapButton", "show");
+		// Chosen and left again, the shield button is back in its place.
+		Assert.Equal(shieldButtonAt, GC.uiController.shieldButton.transform.localPosition);
 		Assert.Equal(new[] { "7,4", "8,4", "6,5", "6,6", "7,8", "8,8", "9,8" }, Enumerable.Range(0, 100).Where(i => At(ring, i % 10, i / 10) == '+').Select(i => i % 10 + "," + i / 10));
 		Assert.Equal(Rows(ring), Rows(Play.Do("tap 0 0", "show")));
 		// The leap lands on 8,4 and stuns the ram beside it, which then lets its turn go by.
 		string leapt = Turn("tap 8 4");
 		Assert.Equal('@', At(leapt, 8, 4));
-		Assert.Equal('r', At(leapt, 9, 3));
+		Assert.Equal('r', At(leapt, 7, 3));
 		Assert.Contains("chain 1", leapt);
 
-		string thrown = Turn("tap throwButton", "drag left 3");
-		Assert.Equal('S', At(thrown, 5, 4));
+		string thrown = Turn("tap throwButton", "drag up 2");
+		Assert.Equal('S', At(thrown, 8, 2));
 		Assert.Contains("buttons: restartButton hookButton throwButton dashButton leapButton", thrown);
 		Assert.False(GC.player.hasShield);
 
-		string dashed = Turn("tap dashButton", "drag left 3");
-		Assert.Equal('@', At(dashed, 5, 4));
+		string dashed = Turn("tap dashButton", "drag up 2");
+		Assert.Equal('@', At(dashed, 8, 2));
 		Assert.Equal(0, Count(dashed, "S"));
 		Assert.Contains("buttons: restartButton shieldButton hookButton throwButton leapButton", dashed);
 		Assert.True(GC.player.hasShield);
 
-		// The hook pulls the ram, three tiles to the right, next to the hero.
-		string hooked = Play.Do("tap hookButton", "drag right 3", "show");
-		Assert.Equal('r', At(hooked, 6, 4));
+		// The hook pulls the bomber, three tiles to the left, next to the hero.
+		string hooked = Play.Do("tap hookButton", "drag left 3", "show");
+		Assert.Equal('b', At(hooked, 7, 2));
 		Assert.Contains("chain 2", hooked);
 	}
 
@@ -215,10 +224,10 @@ public class BoardTests
 		string first = ObscuredPrefs.GetString("gameState");
 		int Hero(string json) { return JsonConvert.DeserializeObject<GameState>(json).tiles.FindIndex(t => t.hasUnit && t.unitType == (int)Unit.UnitType.player); }
 		Assert.Equal(GC.player.y * 10 + GC.player.x, Hero(first));
-		Turn("tap shieldButton", "drag left 1");
+		Turn("tap shieldButton", "drag right 1");
 		string second = ObscuredPrefs.GetString("gameState");
 		Assert.Equal(GC.player.y * 10 + GC.player.x, Hero(second));
-		Assert.Equal(Hero(first) - 1, Hero(second));
+		Assert.Equal(Hero(first) + 1, Hero(second));
 		// The floor's first save is its retry point.
 		Assert.Equal(first, GC.retryJson);
 	}
@@ -300,6 +309,10 @@ public class BoardTests
 		string shown = Play.Do("tap shieldButton", "drag right 4", "show");
 		Assert.Equal(".@.v.<....", Rows(shown)[1]);
 		Assert.Equal('m', At(shown, 5, 3));
+		// Sent down by the rune into a unit against a wall, it still pushes with the bash's strength:
+		// that unit is stunned.
+		Load(Board(".@mv......", "...m......").Select((r, y) => y == 3 ? "...#......" : r).ToArray());
+		Assert.Equal('M', At(Play.Do("tap shieldButton", "drag right 2", "show"), 3, 2));
 	}
 
 	[Fact]
@@ -332,6 +345,26 @@ public class BoardTests
 		Assert.True(GC.player.hasShield);
 		Assert.Equal(0, Count(Play.Do("show"), "S"));
 		Assert.DoesNotContain(GC.units, u => u.unitType == Unit.UnitType.shield && !u.isDead);
+	}
+
+	[Theory]
+	[InlineData(4, 7, 9)] // the ram knocks the hero onto his shield
+	[InlineData(5, 2, 7)] // the ram knocks the shield into the hero
+	public void AShieldThatMeetsTheHeroIsHisAgainAndLeavesTheUnits(int heroY, int shieldY, int bomberY)
+	{
+		string[] rows = Enumerable.Repeat("..........", 10).ToArray();
+		rows[0] = "....r.....";
+		rows[heroY] = "....@.....";
+		rows[shieldY] = "....S.....";
+		rows[bomberY] = "..b......X";
+		Load(rows);
+		// The bomb thrown later in the same enemy turn is the shield's pooled object again: it is
+		// listed once.
+		string after = Turn("tap hookButton", "drag left 2");
+		Assert.True(GC.player.hasShield);
+		Assert.Equal(1, Count(after, "*"));
+		Assert.DoesNotContain(GC.units, u => u.unitType == Unit.UnitType.shield);
+		Assert.Equal(GC.units.Count, GC.units.Distinct().Count());
 	}
 
 	[Fact]

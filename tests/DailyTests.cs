@@ -4,6 +4,8 @@ using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Text;
+using System.Threading;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using Xunit;
@@ -36,6 +38,26 @@ public class DailyTests : IDisposable
 		gone.Start();
 		gone.Stop();
 		return "http://127.0.0.1:" + gone.Port;
+	}
+
+	/// A server whose every answer is the given text.
+	static string Answering(string text)
+	{
+		string url = Nowhere();
+		var listener = new HttpListener();
+		listener.Prefixes.Add(url + "/");
+		listener.Start();
+		new Thread(() =>
+		{
+			while (true)
+			{
+				HttpListenerContext c = listener.GetContext();
+				byte[] body = Encoding.UTF8.GetBytes(text);
+				c.Response.OutputStream.Write(body, 0, body.Length);
+				c.Response.Close();
+			}
+		}) { IsBackground = true }.Start();
+		return url;
 	}
 
 	/// Sends a score the way ResultMenuController does: the info string, its Rijndael-256 and the escaped Base64.
@@ -142,6 +164,19 @@ public class DailyTests : IDisposable
 	}
 
 	[Fact]
+	public void TheServerTimeMayEndInALineBreakAndAnyOtherAnswerIsTheServerError()
+	{
+		Menu();
+		Engine.ServerBase = Answering("22052024120000\n");
+		Assert.Contains("descText: Choose a name for the daily leaderboard.", Play.Do("tap dailyButton", "wait 1", "show"));
+		Menu();
+		Engine.ServerBase = Answering("<html>busy</html>");
+		string error = Play.Do("tap dailyButton", "wait 1", "show");
+		Assert.Contains("errorText: The server cannot be reached.", error);
+		Assert.Contains("buttons: normalButton expertButton dailyButton", error);
+	}
+
+	[Fact]
 	public void BackOnTheMenuClosesTheDailyErrorAndResultPopups()
 	{
 		Menu();
@@ -212,6 +247,7 @@ public class DailyTests : IDisposable
 			if (gc.player.isDead) break;
 			next.Add(mimic.GetComponent<AI>().nextAbilityType);
 			Play.Do("tap shieldButton", "drag " + dir + " 1", "wait 2");
+			for (int i = 0; i < 10 && !gc.canTap; i++) Play.Do("wait 0.5");
 		}
 		var m = Unit.AbilityType.meele; var h = Unit.AbilityType.hook;
 		Assert.Equal(new[] { m, m, m, h, h, h, m, m, m }.Take(next.Count), next);

@@ -20,8 +20,7 @@ public class EndOfRunTests
 	{
 		GC.playerHealth = 1;
 		string[] moves = { "drag down 2", "drag left 2", "drag left 1", "drag right 1" };
-		Play.Do("tap shieldButton");
-		for (int i = 0; i < 30 && !GC.player.isDead; i++) Play.Do(moves[System.Math.Min(i, 3 - i % 2)], "wait 2");
+		for (int i = 0; i < 30 && !GC.player.isDead; i++) Play.Do("tap shieldButton", moves[System.Math.Min(i, 3 - i % 2)], "wait 2");
 		Assert.True(GC.player.isDead);
 		return Play.Do("wait 3", "show");
 	}
@@ -88,7 +87,9 @@ public class EndOfRunTests
 		Assert.False(GC.hasRetried);
 		Assert.Contains("Fallen!", Die());
 
-		Play.Do("tap noButton", "wait 2", "tap closeButton", "wait 2");
+		// Left alone, the offer counts down and says No itself.
+		Assert.Contains("resultHeaderText: You died", Play.Do("wait 9", "show"));
+		Play.Do("tap closeButton", "wait 2");
 		Assert.Equal("MainScene", Play.Scene);
 		Assert.Equal("empty", ObscuredPrefs.GetString("gameState"));
 		Assert.Equal(2, Highscores("normal").Count);

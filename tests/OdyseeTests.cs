@@ -8,14 +8,14 @@ public class OdyseeTests
 {
 	static GameController GC => GameController.Instance;
 
-	/// What the seed draws: the tiles (runes, spike sides), the hero's tile, the enemies' count and
-	/// kinds, the hearts and the goal. The enemies' tiles and so the exit are not drawn from it.
+	/// What the seed draws: the tiles (runes, spike sides), the hero's tile, the enemies' count, kinds
+	/// and tiles, and so the exit, the hearts and the goal.
 	static string Challenge()
 	{
 		string tiles = string.Concat(GC.grid.Cast<Tile>().Select(t => t.type + (t.hasRune ? t.runeDir.ToString() : "")
 			+ (t.GetComponent<SpikeWall>() is SpikeWall s ? "" + s.hasSpikesTop + s.hasSpikesBottom + s.hasSpikesLeft + s.hasSpikesRight : "") + " "));
-		string kinds = string.Join(",", GC.units.Where(u => u.isEnemy).Select(u => u.unitType.ToString()).OrderBy(k => k));
-		return tiles + "| hero " + GC.player.x + "," + GC.player.y + " | " + kinds + " | hearts " + GC.odyseeData.health + " | goal " + GC.odyseeData.goal;
+		string kinds = string.Join(",", GC.units.Where(u => u.isEnemy).Select(u => u.unitType + " " + u.x + "," + u.y).OrderBy(k => k));
+		return tiles + "| hero " + GC.player.x + "," + GC.player.y + " | exit " + GC.levelController.exit.x + "," + GC.levelController.exit.y + " | " + kinds + " | hearts " + GC.odyseeData.health + " | goal " + GC.odyseeData.goal;
 	}
 
 	/// Every enemy killed, with the given best chain, then the hero's turn ends and the game's own

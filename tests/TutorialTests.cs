@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
+using UnityEngine;
 using Xunit;
 
 /// The tutorial: its steps, each kind of gate, and its end in a normal run.
@@ -58,6 +59,26 @@ public class TutorialTests
 		Assert.Equal(2, Step);
 		Play.Do("tap shieldButton");
 		Assert.Equal(3, Step);
+	}
+
+	[Fact]
+	public void AnArrowTakenAgainFromThePoolBouncesAnewJustAboveItsNewPlace()
+	{
+		Play.Launch();
+		PathologicalGames.SpawnPool pool = PathologicalGames.PoolManager.Pools["Pool"];
+		TutorialArrow arrow = pool.Spawn("TutorialArrow").GetComponent<TutorialArrow>();
+		arrow.PointTo();
+		// Put back in the pool halfway up its first bounce, and taken out again elsewhere as the next step does.
+		Play.Do("wait 0.3");
+		pool.Despawn(arrow.transform, pool.transform);
+		Assert.Same(arrow, pool.Spawn("TutorialArrow").GetComponent<TutorialArrow>());
+		arrow.transform.position = new Vector3(0f, -500f, 0f);
+		arrow.PointTo();
+		for (int i = 0; i < 12; i++)
+		{
+			Play.Do("wait 0.25");
+			Assert.InRange(arrow.transform.position.y, -500.01f, -449.99f);
+		}
 	}
 
 	[Fact]

@@ -46,6 +46,12 @@ namespace DG.Tweening
             return tw;
         }
 
+        // Kills the tweens running on the target, where they stand.
+        public static int DOKill(this Component target)
+        {
+            return TweenRunner.Kill(job => job.target == (object)target);
+        }
+
         static Tweener Start(Transform target, float duration, System.Action begin, System.Action<float> apply, System.Action end)
         {
             Tweener tw = new Tweener();
