@@ -9,6 +9,9 @@ public class AnimationController : MonoBehaviour
 {
     private Unit unit;
     public Unit.AbilityType currentActiveAbility;
+    // Counts the player animations started, so a one-shot only returns to its idle if no newer
+    // animation began during its delay.
+    private int playerAnimationCount;
     
     private void Awake()
     {
@@ -187,12 +190,12 @@ public class AnimationController : MonoBehaviour
                 }
 
                 // Only one head ability is present; push is checked before teleport, and it is
-                // shown as active whichever slot holds it.
+                // shown as active in slot 0 and as inactive in slot 1.
                 if (unit.abilityTypes[0] == Unit.AbilityType.push || unit.abilityTypes[1] == Unit.AbilityType.push)
                 {
                     if(clip.name == "headAbility_clip")
                     {
-                        clip.setSequence("pushActive", true);
+                        clip.setSequence(unit.abilityTypes[0] == Unit.AbilityType.push ? "pushActive" : "pushInactive", true);
                     }
                     
                 }
@@ -200,7 +203,7 @@ public class AnimationController : MonoBehaviour
                 {
                     if(clip.name == "headAbility_clip")
                     {
-                        clip.setSequence("teleportActive", true);
+                        clip.setSequence(unit.abilityTypes[0] == Unit.AbilityType.teleport ? "teleportActive" : "teleportInactive", true);
                     }
                 }
             }
@@ -448,6 +451,7 @@ public class AnimationController : MonoBehaviour
     /// </summary>
     public IEnumerator CoChangePlayerAnimation(PlayerAnimation anim, int frame = 99)
     {
+        int animationNumber = ++playerAnimationCount;
         GAF.Core.GAFMovieClip[] childClips = unit.SWF.GetComponentsInChildren<GAF.Core.GAFMovieClip>();
         foreach (var clip in childClips)
         {
@@ -516,19 +520,22 @@ public class AnimationController : MonoBehaviour
                             }
                         }
                         // One-shot hook and shield animations go back to their idle after a fixed
-                        // delay: 0.5 s for the hook, 0.4 s for the shield. The first coroutine is
-                        // still running when it starts the next one.
+                        // delay: 0.5 s for the hook, 0.4 s for the shield, unless another animation
+                        // was started meanwhile. The first coroutine is still running when it
+                        // starts the next one.
                         switch (anim)
                         {
                             case PlayerAnimation.hook:
                             case PlayerAnimation.hookInactive:
                                 yield return new WaitForSeconds(0.5f);
-                                StartCoroutine(CoChangePlayerAnimation(PlayerAnimation.hookIdle));
+                                if (animationNumber == playerAnimationCount)
+                                    StartCoroutine(CoChangePlayerAnimation(PlayerAnimation.hookIdle));
                                 break;
                             case PlayerAnimation.shield:
                             case PlayerAnimation.shieldInactive:
                                 yield return new WaitForSeconds(0.4f);
-                                StartCoroutine(CoChangePlayerAnimation(PlayerAnimation.shieldIdle));
+                                if (animationNumber == playerAnimationCount)
+                                    StartCoroutine(CoChangePlayerAnimation(PlayerAnimation.shieldIdle));
                                 break;
                         }    
                             

@@ -110,6 +110,7 @@ public class DailyResultMenuController : MonoBehaviour
         {
             errorText.SetText(LanguageManager.GetText("error.highscores.load"));
         }
+        www.Dispose();
 
         yield return null;
     }

@@ -92,6 +92,12 @@ public class LoginMenuController : MonoBehaviour
 		}
 	}
 
+	// A result that arrives after the menu is gone finds no handler of it.
+	void OnDestroy ()
+	{
+		GooglePlayConnection.ActionConnectionResultReceived -= ActionConnectionResultReceived;
+	}
+
 	private IEnumerator CoToggleMenu (bool display)
 	{		
 		if(display)

@@ -54,9 +54,8 @@ public class ReallySimpleAudioSpawner : MonoBehaviour
 		
 		yield return new WaitForSeconds(1);
 		
-		// The stopped instance is never despawned. This reference replaces it, so the last Stop
-		// reaches only the newest one.
-		music = pool.Spawn(musicPrefab);
+		/* Restart the stopped instance */
+		music.Play();
 		
 		yield return new WaitForSeconds(2);
 		

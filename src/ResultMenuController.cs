@@ -75,6 +75,9 @@ public class ResultMenuController : MonoBehaviour
     csEncrypt.FlushFinalBlock();
 
     var encrypted = msEncrypt.ToArray();
+    csEncrypt.Dispose();
+    encryptor.Dispose();
+    myRijndael.Dispose();
 
     return (Convert.ToBase64String(encrypted));
   }
@@ -597,7 +600,10 @@ public class ResultMenuController : MonoBehaviour
       WWW www = new WWW(url);
       yield return www;
 
-      StartCoroutine(CoDisplayDailyScores());
+      if (www.error == null)
+        StartCoroutine(CoDisplayDailyScores());
+      else
+        errorText.SetText(LanguageManager.GetText("error.nointernet"));
     }
     else
     {

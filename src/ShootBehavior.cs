@@ -525,7 +525,10 @@ public class ShootBehavior : MonoBehaviour
             }
             else
             {
-                // The projectile returns to the pool before the damage is dealt.
+                // The projectile flies on to the player's tile, then returns to the pool before
+                // the damage is dealt.
+                projectile.transform.DOLocalMove(new Vector3(gc.gridXPos[gc.player.x], gc.gridYPos[gc.player.y] + gc.unitTileOffset, 0), 0.2f).SetEase(Ease.InOutSine);
+                yield return new WaitForSeconds(0.2f);
                 PoolManager.Pools["Pool"].Despawn(projectile.transform, PoolManager.Pools["Pool"].transform);
                 gc.player.GetComponent<Player>().RemoveHealth(1, unit);
                 canFly = false;

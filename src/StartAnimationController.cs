@@ -23,7 +23,7 @@ public class StartAnimationController : MonoBehaviour
 
         // Both sliders move to x = 0 and keep their y and z.
         HOTween.To(sliderRight.transform, 2f, "localPosition", new Vector3(0f, sliderRight.transform.localPosition.y, sliderRight.transform.localPosition.z), false, EaseType.EaseInOutSine, 0f);
-        HOTween.To(sliderRight.transform, 1f, "localRotation", Vector3.zero, false, EaseType.EaseInOutSine, 0f);
+        HOTween.To(sliderRight.transform, 2f, "localRotation", Vector3.zero, false, EaseType.EaseInOutSine, 0f);
 
         HOTween.To(sliderLeft.transform, 2f, "localPosition", new Vector3(0f, sliderLeft.transform.localPosition.y, sliderLeft.transform.localPosition.z), false, EaseType.EaseInOutSine, 0f);
         HOTween.To(sliderLeft.transform, 2f, "localRotation", Vector3.zero, false, EaseType.EaseInOutSine, 0f);

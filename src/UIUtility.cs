@@ -100,13 +100,17 @@ public class UIUtility : MonoBehaviour {
 
 
     /// <summary>
-    /// Shared flag: a shake started while one runs returns at once instead of stacking.
+    /// Shared flag: a shake started while one runs returns at once instead of stacking. A shake
+    /// whose host was destroyed or disabled never resets it, so it also counts as ended at its end
+    /// time.
     /// </summary>
     public static bool canShake = true;
+    static float shakeEndTime;
 
     public static IEnumerator CoShake(float magnitude, float duration, GameObject anker) {
-        if (canShake) {
+        if (canShake || Time.time >= shakeEndTime) {
             canShake = false;
+            shakeEndTime = Time.time + duration;
 
             float elapsed = 0.0f;
 
