@@ -41,9 +41,9 @@ public class GameController : MonoBehaviour
         if (this.canShake)
         {
             this.canShake = false;
-            GameObject anker = this.gameAnchor.gameObject;
+            GameObject anchor = this.gameAnchor.gameObject;
             float elapsed = 0f;
-            Vector3 originalCamPos = anker.transform.localPosition;
+            Vector3 originalPos = anchor.transform.localPosition;
             while (elapsed < duration)
             {
                 elapsed += Time.deltaTime;
@@ -57,24 +57,22 @@ public class GameController : MonoBehaviour
                 y *= magnitude * damper;
                 // The offset is applied to the position sampled at the start, so the jitter does
                 // not build up from frame to frame.
-                anker.transform.localPosition = new Vector3(originalCamPos.x + x, originalCamPos.y + y, originalCamPos.z);
+                anchor.transform.localPosition = new Vector3(originalPos.x + x, originalPos.y + y, originalPos.z);
                 yield return null;
             }
             // Resetting to Vector3.zero assumes the anchor's resting local position is the origin.
-            anker.transform.localPosition = Vector3.zero;
+            anchor.transform.localPosition = Vector3.zero;
             this.canShake = true;
-            yield break;
         }
-        yield break;
     }
 
     /// <summary>
-    /// Plays the drown effect one tile-height below the dying unit, with the arm sequence matched
-    /// to the unit's type. The pooled object is returned after about 3 seconds.
+    /// Plays the drown effect 30 units below the dying unit, with the arm sequence matched to the
+    /// unit's type. The pooled object is returned after about 3 seconds.
     /// </summary>
     public IEnumerator CoDisplayDrownAnimation(Unit unitToKill)
     {
-        GAFMovieClip drownAnim = PoolManager.Pools["Pool"].Spawn("drown").GetComponent<GAF.Core.GAFMovieClip>();
+        GAFMovieClip drownAnim = PoolManager.Pools["Pool"].Spawn("drown").GetComponent<GAFMovieClip>();
         drownAnim.transform.parent = this.unitAnchor.transform;
         drownAnim.transform.localPosition = new Vector3(unitToKill.transform.localPosition.x, unitToKill.transform.localPosition.y - 30f, unitToKill.transform.localPosition.z);
         GAFMovieClip drownAnimClip = null;
@@ -150,7 +148,6 @@ public class GameController : MonoBehaviour
         drownAnimClip.gotoAndPlay(2U);
         yield return new WaitForSeconds(2f);
         PoolManager.Pools["Pool"].Despawn(drownAnim.transform, PoolManager.Pools["Pool"].transform);
-        yield break;
     }
 
     /// <summary>
@@ -174,12 +171,13 @@ public class GameController : MonoBehaviour
             yield return new WaitForSeconds(0.2f);
         }
         this.Shake(10f, 0.1f);
-        SortingLayerExposed bloodP = null;
-        // Bombs and barrels get their own particles. Every other unit bleeds, and it also drowns
-        // in lava unless it is a shield.
+        SortingLayerExposed deathParticle = null;
+        // Bombs get their own particle. Barrels get a rune particle, except in lava, where they
+        // bleed and drown. Every other unit bleeds, and it also drowns in lava unless it is a
+        // shield.
         if (unitToKill.unitType != Unit.UnitType.bomb && unitToKill.unitType != Unit.UnitType.barell)
         {
-            bloodP = PoolManager.Pools["Pool"].Spawn("bloodParticle").GetComponent<SortingLayerExposed>();
+            deathParticle = PoolManager.Pools["Pool"].Spawn("bloodParticle").GetComponent<SortingLayerExposed>();
             if (deathType == Unit.DeathType.lava && unitToKill.unitType != Unit.UnitType.shield)
             {
                 base.StartCoroutine(this.CoDisplayDrownAnimation(unitToKill));
@@ -187,28 +185,28 @@ public class GameController : MonoBehaviour
         }
         else if (unitToKill.unitType == Unit.UnitType.bomb)
         {
-            bloodP = PoolManager.Pools["Pool"].Spawn("bombParticle").GetComponent<SortingLayerExposed>();
+            deathParticle = PoolManager.Pools["Pool"].Spawn("bombParticle").GetComponent<SortingLayerExposed>();
         }
         else if (unitToKill.unitType == Unit.UnitType.barell)
         {
             if (deathType == Unit.DeathType.lava)
             {
-                bloodP = PoolManager.Pools["Pool"].Spawn("bloodParticle").GetComponent<SortingLayerExposed>();
+                deathParticle = PoolManager.Pools["Pool"].Spawn("bloodParticle").GetComponent<SortingLayerExposed>();
                 base.StartCoroutine(this.CoDisplayDrownAnimation(unitToKill));
             }
             else
             {
                 AudioController.Play("jumpImpact");
-                bloodP = PoolManager.Pools["Pool"].Spawn("runeParticle").GetComponent<SortingLayerExposed>();
+                deathParticle = PoolManager.Pools["Pool"].Spawn("runeParticle").GetComponent<SortingLayerExposed>();
             }
         }
-        // bloodP is null for any path that spawns no particle, so every unit type that reaches
-        // this method must fall into one of the branches above.
-        bloodP.transform.parent = this.unitAnchor.transform;
-        bloodP.transform.localPosition = unitToKill.transform.localPosition;
+        // deathParticle is null for any path that spawns no particle, so every unit type that
+        // reaches this method must fall into one of the branches above.
+        deathParticle.transform.parent = this.unitAnchor.transform;
+        deathParticle.transform.localPosition = unitToKill.transform.localPosition;
         // Uses 25 above the current highest layer so the particle draws over every unit and tile.
-        bloodP.order = this.layerManager.GetNextHighestSortingLayer() + 25;
-        bloodP.UpdateOrder(0);
+        deathParticle.order = this.layerManager.GetNextHighestSortingLayer() + 25;
+        deathParticle.UpdateOrder(0);
         if (unitToKill == this.player)
         {
             // Deleting the saved state on the player's death stops a later launch from resuming a
@@ -273,7 +271,6 @@ public class GameController : MonoBehaviour
             }
         }
         yield return null;
-        yield break;
     }
 
     /// <summary>
@@ -316,7 +313,7 @@ public class GameController : MonoBehaviour
         }
         // A cell's position is gridXPos[x] by gridYPos[y] plus unitTileOffset, which lifts the
         // unit 70 px so it stands on the tile.
-        unitToMove.transform.DOLocalMove(new Vector3((float)this.gridXPos[x], (float)(this.gridYPos[y] + this.unitTileOffset), 0f), 0.2f, false).SetEase(Ease.InOutSine);
+        unitToMove.transform.DOLocalMove(new Vector3(this.gridXPos[x], this.gridYPos[y] + this.unitTileOffset, 0f), 0.2f, false).SetEase(Ease.InOutSine);
         if (unitToMove.isFlying)
         {
             AudioController.Play("flyingMove");
@@ -349,17 +346,17 @@ public class GameController : MonoBehaviour
             }
             // The particle prefab name is built from the enum name, for example
             // "moveParticleleft", so the pool needs one entry per MoveDir value.
-            SortingLayerExposed spawn = PoolManager.Pools["Pool"].Spawn("moveParticle" + dir.ToString()).GetComponent<SortingLayerExposed>();
-            spawn.transform.parent = this.unitAnchor.transform;
-            spawn.transform.localPosition = new Vector3(unitToMove.transform.localPosition.x, unitToMove.transform.localPosition.y - 70f, unitToMove.transform.localPosition.z);
-            spawn.order = this.grid[unitToMove.x, unitToMove.y].sprite.SortingOrder + 2;
+            SortingLayerExposed moveParticle = PoolManager.Pools["Pool"].Spawn("moveParticle" + dir.ToString()).GetComponent<SortingLayerExposed>();
+            moveParticle.transform.parent = this.unitAnchor.transform;
+            moveParticle.transform.localPosition = new Vector3(unitToMove.transform.localPosition.x, unitToMove.transform.localPosition.y - this.unitTileOffset, unitToMove.transform.localPosition.z);
+            moveParticle.order = this.grid[unitToMove.x, unitToMove.y].sprite.SortingOrder + 2;
             if (dir == Unit.MoveDir.down)
             {
                 // On a downward move the dust sits higher in the draw order (+6 instead of +2), so
                 // it covers the unit as it steps toward the viewer.
-                spawn.order = this.grid[unitToMove.x, unitToMove.y].sprite.SortingOrder + 6;
+                moveParticle.order = this.grid[unitToMove.x, unitToMove.y].sprite.SortingOrder + 6;
             }
-            spawn.UpdateOrder(0);
+            moveParticle.UpdateOrder(0);
         }
         // Obstructors and leapers face away from the direction they move; every other unit faces
         // along it.
@@ -393,7 +390,6 @@ public class GameController : MonoBehaviour
             }
         }
         unitToMove.sprite.SortingOrder = this.grid[x, y].sprite.SortingOrder + 2;
-        yield break;
     }
 
     public void CreateFloater(string text, Vector3 pos)
@@ -405,20 +401,21 @@ public class GameController : MonoBehaviour
     }
 
     /// <summary>
-    /// Every kill raises killChain, capped at 3. Each of the first three kills shows a blood
-    /// floater. After that, each enemy kill raises chainedKills instead and shows its score
-    /// floater. For example, kills 1 to 3 fill the meter, and kills 4 and 5 give chainedKills 1 and
-    /// 2. maxChainedKill keeps the best value across chains.
+    /// Every call raises killChain, capped at 3: enemy kills (isEnemy true) and also the player's
+    /// own pushes, hooks, throws, leaps and shield pickups (isEnemy false). Each of the first three
+    /// calls shows a blood floater. After that, only an enemy kill raises chainedKills and shows
+    /// its score floater. For example, calls 1 to 3 fill the meter, and enemy kills 4 and 5 then
+    /// give chainedKills 1 and 2. maxChainedKill keeps the best value across chains.
     /// </summary>
     public void AddChainMeter(bool isEnemy, Vector3 position)
     {
         this.killChain++;
         if (this.killChain <= 3)
         {
-            BloodFloaterController spawn = PoolManager.Pools["Pool"].Spawn("bloodFloater").GetComponent<BloodFloaterController>();
-            spawn.transform.parent = this.gameAnchor;
-            spawn.transform.position = position;
-            spawn.Display();
+            BloodFloaterController bloodFloater = PoolManager.Pools["Pool"].Spawn("bloodFloater").GetComponent<BloodFloaterController>();
+            bloodFloater.transform.parent = this.gameAnchor;
+            bloodFloater.transform.position = position;
+            bloodFloater.Display();
         }
         if (this.killChain > 3)
         {
@@ -426,10 +423,10 @@ public class GameController : MonoBehaviour
             if (isEnemy)
             {
                 this.chainedKills++;
-                ChainScoreFloaterController spawn2 = PoolManager.Pools["Pool"].Spawn("ChainScoreFloater").GetComponent<ChainScoreFloaterController>();
-                spawn2.transform.parent = this.gameAnchor;
-                spawn2.transform.position = position;
-                spawn2.Display(this.chainedKills.ToString());
+                ChainScoreFloaterController chainScoreFloater = PoolManager.Pools["Pool"].Spawn("ChainScoreFloater").GetComponent<ChainScoreFloaterController>();
+                chainScoreFloater.transform.parent = this.gameAnchor;
+                chainScoreFloater.transform.position = position;
+                chainScoreFloater.Display(this.chainedKills.ToString());
                 // The achievement is reported again on every chained kill from the tenth onward.
                 if (this.chainedKills >= 10)
                 {
@@ -483,7 +480,6 @@ public class GameController : MonoBehaviour
         this.loadText.color = new Color(1f, 1f, 1f, 0f);
         this.loadText.SetText(LanguageManager.GetText("game.loading"));
         HOTween.To(this.loadText, 0.3f, "color", new Color(1f, 1f, 1f, 1f), false, EaseType.EaseInSine, 0f);
-        yield break;
     }
 
     /// <summary>
@@ -501,7 +497,6 @@ public class GameController : MonoBehaviour
             yield return new WaitForSeconds(0.4f);
             UnityEngine.Object.Destroy(this.loadOverlay.gameObject);
         }
-        yield break;
     }
 
     /// <summary>
@@ -655,7 +650,7 @@ public class GameController : MonoBehaviour
             }
             base.StartCoroutine(this.levelController.CoSetup());
         }
-        base.StartCoroutine(this.overlayController.CoHideOverlay(99, new Color32(16, 10, 8, byte.MaxValue)));
+        base.StartCoroutine(this.overlayController.CoHideOverlay(99, new Color32(16, 10, 8, 255)));
     }
 
     /// <summary>
@@ -745,7 +740,6 @@ public class GameController : MonoBehaviour
         yield return new WaitForSeconds(0.1f);
         this.uiController.UpdateUI();
         UIUtility.ToggleButtons(true);
-        yield break;
     }
 
     /// <summary>
@@ -846,15 +840,16 @@ public class GameController : MonoBehaviour
                     {
                         yield return null;
                     }
-                    // A dash ends with the hero's move, so he pushes again when pushed later.
+                    // Any dash ends with the player's action. A dashing pusher never pushes, so
+                    // clearing the flag lets his later moves push again.
                     this.player.isDashing = false;
                     base.StartCoroutine(this.CoNextTurn());
                 }
                 else
                 {
                     this.stunCounter++;
-                    // Being stunned for 3 player turns or more in a row costs one health on each
-                    // of those turns.
+                    // From the third stunned player turn in a row on, each stunned turn costs one
+                    // health; the first two are free.
                     if (this.stunCounter >= 3)
                     {
                         this.player.GetComponent<Player>().RemoveHealth(1, this.player);
@@ -881,16 +876,16 @@ public class GameController : MonoBehaviour
                     }
                 }
                 bool bombTick = false;
-                foreach (Unit enemy in this.units)
+                foreach (Unit unit in this.units)
                 {
-                    if (enemy.unitType == Unit.UnitType.bomb && enemy.canAct)
+                    if (unit.unitType == Unit.UnitType.bomb && unit.canAct)
                     {
-                        enemy.GetComponent<Bomb>().UpdateTimer();
+                        unit.GetComponent<Bomb>().UpdateTimer();
                         bombTick = true;
                     }
                     // Waits for each unit's pending action to finish, for example a bomb exploding
                     // after its tick.
-                    while (enemy.isBusy)
+                    while (unit.isBusy)
                     {
                         yield return null;
                     }
@@ -907,16 +902,16 @@ public class GameController : MonoBehaviour
                         {
                             // The list is rebuilt on every pass because each attack can kill, push
                             // or stun other units.
-                            List<Unit> unitsToAttack = new List<Unit>();
+                            List<Unit> attackingUnits = new List<Unit>();
                             foreach (Unit attacker in this.units)
                             {
                                 if (attacker.isEnemy && !attacker.isStunned && !attacker.isDead && attacker.canAct && attacker.GetComponent<AI>().CheckIfUnitCanAttack(true))
                                 {
-                                    unitsToAttack.Add(attacker);
+                                    attackingUnits.Add(attacker);
                                 }
                             }
                             bool unitAttacked = false;
-                            foreach (Unit enemyToAttack in unitsToAttack)
+                            foreach (Unit attackingUnit in attackingUnits)
                             {
                                 // Only one enemy acts per pass. The others wait for the next pass,
                                 // when they are checked again.
@@ -925,18 +920,18 @@ public class GameController : MonoBehaviour
                                     // Which ability a mimic uses comes from its stored
                                     // nextAbilityType. A mimic whose ability type has no branch
                                     // here does not attack in this pass.
-                                    if (enemyToAttack.unitType == Unit.UnitType.enemyMimic)
+                                    if (attackingUnit.unitType == Unit.UnitType.enemyMimic)
                                     {
-                                        Unit.AbilityType aType = enemyToAttack.GetComponent<AI>().nextAbilityType;
+                                        Unit.AbilityType aType = attackingUnit.GetComponent<AI>().nextAbilityType;
                                         if (aType == Unit.AbilityType.meele || aType == Unit.AbilityType.ranged)
                                         {
                                             unitAttacked = true;
                                             // canAct is cleared before Attack, so an attacker is
                                             // never counted again in this phase, whatever the
                                             // attack does.
-                                            enemyToAttack.canAct = false;
-                                            enemyToAttack.GetComponent<AI>().Attack();
-                                            while (enemyToAttack.isBusy)
+                                            attackingUnit.canAct = false;
+                                            attackingUnit.GetComponent<AI>().Attack();
+                                            while (attackingUnit.isBusy)
                                             {
                                                 yield return null;
                                             }
@@ -946,9 +941,9 @@ public class GameController : MonoBehaviour
                                             if (aType == Unit.AbilityType.push)
                                             {
                                                 unitAttacked = true;
-                                                enemyToAttack.canAct = false;
-                                                enemyToAttack.GetComponent<AI>().Attack();
-                                                while (enemyToAttack.isBusy)
+                                                attackingUnit.canAct = false;
+                                                attackingUnit.GetComponent<AI>().Attack();
+                                                while (attackingUnit.isBusy)
                                                 {
                                                     yield return null;
                                                 }
@@ -958,9 +953,9 @@ public class GameController : MonoBehaviour
                                                 if (aType == Unit.AbilityType.hook)
                                                 {
                                                     unitAttacked = true;
-                                                    enemyToAttack.canAct = false;
-                                                    enemyToAttack.GetComponent<AI>().Attack();
-                                                    while (enemyToAttack.isBusy)
+                                                    attackingUnit.canAct = false;
+                                                    attackingUnit.GetComponent<AI>().Attack();
+                                                    while (attackingUnit.isBusy)
                                                     {
                                                         yield return null;
                                                     }
@@ -970,9 +965,9 @@ public class GameController : MonoBehaviour
                                                     if (aType == Unit.AbilityType.teleport)
                                                     {
                                                         unitAttacked = true;
-                                                        enemyToAttack.canAct = false;
-                                                        enemyToAttack.GetComponent<AI>().Attack();
-                                                        while (enemyToAttack.isBusy)
+                                                        attackingUnit.canAct = false;
+                                                        attackingUnit.GetComponent<AI>().Attack();
+                                                        while (attackingUnit.isBusy)
                                                         {
                                                             yield return null;
                                                         }
@@ -982,9 +977,9 @@ public class GameController : MonoBehaviour
                                                         if (aType == Unit.AbilityType.bomb)
                                                         {
                                                             unitAttacked = true;
-                                                            enemyToAttack.canAct = false;
-                                                            enemyToAttack.GetComponent<AI>().Attack();
-                                                            while (enemyToAttack.isBusy)
+                                                            attackingUnit.canAct = false;
+                                                            attackingUnit.GetComponent<AI>().Attack();
+                                                            while (attackingUnit.isBusy)
                                                             {
                                                                 yield return null;
                                                             }
@@ -994,52 +989,52 @@ public class GameController : MonoBehaviour
                                             }
                                         }
                                     }
-                                    else if (enemyToAttack.unitType == Unit.UnitType.enemyMelee || enemyToAttack.unitType == Unit.UnitType.enemyBlocker || enemyToAttack.unitType == Unit.UnitType.enemyArcher || enemyToAttack.unitType == Unit.UnitType.enemyLeaper || enemyToAttack.unitType == Unit.UnitType.enemyObstructor)
+                                    else if (attackingUnit.unitType == Unit.UnitType.enemyMelee || attackingUnit.unitType == Unit.UnitType.enemyBlocker || attackingUnit.unitType == Unit.UnitType.enemyArcher || attackingUnit.unitType == Unit.UnitType.enemyLeaper || attackingUnit.unitType == Unit.UnitType.enemyObstructor)
                                     {
                                         unitAttacked = true;
-                                        enemyToAttack.canAct = false;
-                                        enemyToAttack.GetComponent<AI>().Attack();
-                                        while (enemyToAttack.isBusy)
+                                        attackingUnit.canAct = false;
+                                        attackingUnit.GetComponent<AI>().Attack();
+                                        while (attackingUnit.isBusy)
                                         {
                                             yield return null;
                                         }
                                     }
-                                    else if (enemyToAttack.unitType == Unit.UnitType.enemyRam)
+                                    else if (attackingUnit.unitType == Unit.UnitType.enemyRam)
                                     {
                                         unitAttacked = true;
-                                        enemyToAttack.canAct = false;
-                                        enemyToAttack.GetComponent<AI>().Attack();
-                                        while (enemyToAttack.isBusy)
+                                        attackingUnit.canAct = false;
+                                        attackingUnit.GetComponent<AI>().Attack();
+                                        while (attackingUnit.isBusy)
                                         {
                                             yield return null;
                                         }
                                     }
-                                    else if (enemyToAttack.unitType == Unit.UnitType.enemyHook)
+                                    else if (attackingUnit.unitType == Unit.UnitType.enemyHook)
                                     {
                                         unitAttacked = true;
-                                        enemyToAttack.canAct = false;
-                                        enemyToAttack.GetComponent<AI>().Attack();
-                                        while (enemyToAttack.isBusy)
+                                        attackingUnit.canAct = false;
+                                        attackingUnit.GetComponent<AI>().Attack();
+                                        while (attackingUnit.isBusy)
                                         {
                                             yield return null;
                                         }
                                     }
-                                    else if (enemyToAttack.unitType == Unit.UnitType.enemyFlying)
+                                    else if (attackingUnit.unitType == Unit.UnitType.enemyFlying)
                                     {
                                         unitAttacked = true;
-                                        enemyToAttack.canAct = false;
-                                        enemyToAttack.GetComponent<AI>().Attack();
-                                        while (enemyToAttack.isBusy)
+                                        attackingUnit.canAct = false;
+                                        attackingUnit.GetComponent<AI>().Attack();
+                                        while (attackingUnit.isBusy)
                                         {
                                             yield return null;
                                         }
                                     }
-                                    else if (enemyToAttack.unitType == Unit.UnitType.enemyBomb)
+                                    else if (attackingUnit.unitType == Unit.UnitType.enemyBomb)
                                     {
                                         unitAttacked = true;
-                                        enemyToAttack.canAct = false;
-                                        enemyToAttack.GetComponent<AI>().Attack();
-                                        while (enemyToAttack.isBusy)
+                                        attackingUnit.canAct = false;
+                                        attackingUnit.GetComponent<AI>().Attack();
+                                        while (attackingUnit.isBusy)
                                         {
                                             yield return null;
                                         }
@@ -1155,7 +1150,6 @@ public class GameController : MonoBehaviour
                 base.StartCoroutine(this.CoGameEnd(false));
             }
         }
-        yield break;
     }
 
     /// <summary>
@@ -1172,11 +1166,11 @@ public class GameController : MonoBehaviour
         {
             this.levelController.exit.sprite.SetSprite("tileExitOpen");
             base.StartCoroutine(this.CoShake(10f, 0.2f));
-            SortingLayerExposed leapP = PoolManager.Pools["Pool"].Spawn("leapParticle").GetComponent<SortingLayerExposed>();
-            leapP.transform.parent = this.tileAnchor.transform;
-            leapP.transform.localPosition = this.levelController.exit.transform.localPosition;
-            leapP.order = this.layerManager.GetNextHighestSortingLayer() + 25;
-            leapP.UpdateOrder(0);
+            SortingLayerExposed leapParticle = PoolManager.Pools["Pool"].Spawn("leapParticle").GetComponent<SortingLayerExposed>();
+            leapParticle.transform.parent = this.tileAnchor.transform;
+            leapParticle.transform.localPosition = this.levelController.exit.transform.localPosition;
+            leapParticle.order = this.layerManager.GetNextHighestSortingLayer() + 25;
+            leapParticle.UpdateOrder(0);
             AudioController.Play("exitOpen");
             // The open exit uses its shadowed sprite when the cell to its left is a wall or when
             // it stands in column 0.
@@ -1216,22 +1210,21 @@ public class GameController : MonoBehaviour
             AudioController.Play("jumpSwoosh");
             yield return new WaitForSeconds(0.8f);
             this.player.transform.localPosition = new Vector3(this.levelController.exit.transform.localPosition.x, this.levelController.exit.transform.localPosition.y, this.levelController.exit.transform.localPosition.z);
-            foreach (Renderer renderer2 in this.player.SWF.GetComponentsInChildren<Renderer>())
+            foreach (Renderer renderer in this.player.SWF.GetComponentsInChildren<Renderer>())
             {
-                renderer2.sortingOrder = this.levelController.exit.sprite.SortingOrder + 5;
+                renderer.sortingOrder = this.levelController.exit.sprite.SortingOrder + 5;
             }
             AudioController.Play("jumpSwoosh");
             base.StartCoroutine(this.player.animationController.CoChangePlayerAnimation(AnimationController.PlayerAnimation.leapDown, 99));
             yield return new WaitForSeconds(0.2f);
-            SortingLayerExposed leapP = PoolManager.Pools["Pool"].Spawn("leapParticle").GetComponent<SortingLayerExposed>();
-            leapP.transform.parent = this.tileAnchor.transform;
-            leapP.transform.localPosition = this.levelController.exit.transform.localPosition;
-            leapP.order = this.layerManager.GetNextHighestSortingLayer() + 25;
-            leapP.UpdateOrder(0);
+            SortingLayerExposed leapParticle = PoolManager.Pools["Pool"].Spawn("leapParticle").GetComponent<SortingLayerExposed>();
+            leapParticle.transform.parent = this.tileAnchor.transform;
+            leapParticle.transform.localPosition = this.levelController.exit.transform.localPosition;
+            leapParticle.order = this.layerManager.GetNextHighestSortingLayer() + 25;
+            leapParticle.UpdateOrder(0);
             yield return new WaitForSeconds(0.6f);
         }
         base.StartCoroutine(this.CoGameEnd(true));
-        yield break;
     }
 
     /// <summary>
@@ -1272,7 +1265,7 @@ public class GameController : MonoBehaviour
                 else if (ObscuredPrefs.GetString("gameMode") == "tutorial")
                 {
                     // Finishing the tutorial switches the stored mode to normal for good and
-                    // starts depth 1 mode play.
+                    // restarts as a normal run.
                     ObscuredPrefs.SetString("gameMode", "normal");
                     ObscuredPrefs.Save();
                     this.uiController.depthText.gameObject.SetActive(true);
@@ -1325,7 +1318,6 @@ public class GameController : MonoBehaviour
                 }
             }
         }
-        yield break;
     }
 
     public void DisplayResultMenu(bool win)

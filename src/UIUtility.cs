@@ -70,7 +70,7 @@ public class UIUtility : MonoBehaviour {
     /// and gives 2272.
     /// </summary>
     public static int GetScreenHeight() {
-        float screenRatio = (float)Screen.height / (float)Screen.width;
+        float screenRatio = (float)Screen.height / Screen.width;
 
         screenRatio = Mathf.Round(screenRatio * 10) / 10;
        
@@ -86,7 +86,7 @@ public class UIUtility : MonoBehaviour {
     }
 
     public static float GetScreenRatio() {
-        return (float)Screen.height / (float)Screen.width;
+        return (float)Screen.height / Screen.width;
     }
 
     /// <summary>
@@ -94,8 +94,7 @@ public class UIUtility : MonoBehaviour {
     /// e.g. 750x1334 gives |1334 - 1331.25| = 2.75.
     /// </summary>
     public static float GetScreenOffset() {
-        float screenOffset = Mathf.Abs(Screen.height - (2272.0f * (Screen.width / 1280.0f)));
-        return screenOffset;
+        return Mathf.Abs(Screen.height - (2272.0f * (Screen.width / 1280.0f)));
     }
 
 
@@ -107,7 +106,7 @@ public class UIUtility : MonoBehaviour {
     public static bool canShake = true;
     static float shakeEndTime;
 
-    public static IEnumerator CoShake(float magnitude, float duration, GameObject anker) {
+    public static IEnumerator CoShake(float magnitude, float duration, GameObject anchor) {
         if (canShake || Time.time >= shakeEndTime) {
             canShake = false;
             shakeEndTime = Time.time + duration;
@@ -116,7 +115,7 @@ public class UIUtility : MonoBehaviour {
 
 
 
-            Vector3 originalCamPos = anker.transform.localPosition;
+            Vector3 originalPos = anchor.transform.localPosition;
 
             while (elapsed < duration) {
                 elapsed += Time.deltaTime;
@@ -131,14 +130,14 @@ public class UIUtility : MonoBehaviour {
                 x *= magnitude * damper;
                 y *= magnitude * damper;
 
-                anker.transform.localPosition = new Vector3(originalCamPos.x + x, originalCamPos.y + y, originalCamPos.z);
+                anchor.transform.localPosition = new Vector3(originalPos.x + x, originalPos.y + y, originalPos.z);
 
                 yield return null;
             }
 
-            // Restores the position taken at the start, so anker must not be moved by other code
+            // Restores the position taken at the start, so anchor must not be moved by other code
             // during the shake.
-            anker.transform.localPosition = originalCamPos;
+            anchor.transform.localPosition = originalPos;
             canShake = true;
         }
     }
