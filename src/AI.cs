@@ -145,9 +145,9 @@ public class AI : MonoBehaviour
 
 		if (tilesToCheck.Count > 0) 
 		{
-			Tile randomDir = tilesToCheck [Random.Range (0, tilesToCheck.Count)];
-			returnWith.x = randomDir.x;
-			returnWith.y = randomDir.y;
+			Tile randomTile = tilesToCheck [Random.Range (0, tilesToCheck.Count)];
+			returnWith.x = randomTile.x;
+			returnWith.y = randomTile.y;
 		} 
 		else 
 		{
@@ -217,7 +217,7 @@ public class AI : MonoBehaviour
 
 		if (tilesToCheck.Count > 0) 
 		{
-			Tile closest = null;
+			Tile farthest = null;
 			float length = 0;
 			foreach (Tile tile in tilesToCheck) 
 			{
@@ -225,20 +225,20 @@ public class AI : MonoBehaviour
 				if (length == 0) 
 				{
 					length = Vector3.Distance (tile.transform.localPosition, target.transform.localPosition);
-					closest = tile;
+					farthest = tile;
 				} 
 				else 
 				{
 					if (Vector3.Distance (tile.transform.localPosition, target.transform.localPosition) > length) 
 					{
 						length = Vector3.Distance (tile.transform.localPosition, target.transform.localPosition);
-						closest = tile;
+						farthest = tile;
 					}
 				}
 			}
 
-			loc.x = closest.x;
-			loc.y = closest.y;
+			loc.x = farthest.x;
+			loc.y = farthest.y;
 		} 
 		else 
 		{
@@ -343,7 +343,7 @@ public class AI : MonoBehaviour
 		// This is compared with a localPosition distance, so it is in scene units, not tiles.
 		// Beyond it the enemy wanders at random.
 		int hearingDistance = 650;
-		float distanceToplayer = Vector2.Distance (new Vector2 (unit.transform.localPosition.x, unit.transform.localPosition.y),
+		float distanceToPlayer = Vector2.Distance (new Vector2 (unit.transform.localPosition.x, unit.transform.localPosition.y),
 			new Vector2 (GameController.Instance.player.transform.localPosition.x, GameController.Instance.player.transform.localPosition.y));
 
 		Location moveTo = null;
@@ -354,7 +354,7 @@ public class AI : MonoBehaviour
 		{
 			if (unit.canThrowBomb) 
 			{
-				if (distanceToplayer <= hearingDistance) 
+				if (distanceToPlayer <= hearingDistance) 
 				{
 					moveTo = GetPathToUnit (unitToMoveTo);
 				} 
@@ -370,7 +370,7 @@ public class AI : MonoBehaviour
 		} 
 		else 
 		{
-			if (distanceToplayer <= hearingDistance) 
+			if (distanceToPlayer <= hearingDistance) 
 			{
 				moveTo = GetPathToUnit (unitToMoveTo);
 			} 
@@ -411,13 +411,13 @@ public class AI : MonoBehaviour
 	public IEnumerator CoLeapTo(Unit unitToMoveTo)
 	{
 		int hearingDistance = 650;
-		float distanceToplayer = Vector2.Distance (new Vector2 (unit.transform.localPosition.x, unit.transform.localPosition.y),
+		float distanceToPlayer = Vector2.Distance (new Vector2 (unit.transform.localPosition.x, unit.transform.localPosition.y),
 			new Vector2 (GameController.Instance.player.transform.localPosition.x, GameController.Instance.player.transform.localPosition.y));
 
 		List<Tile> tilesToLeapTo = new List<Tile> ();
 
 		// Each pass of the outer loop places a row or column of three tiles two steps away (i 0
-		// and 1 are two rows below and above, with x from -1 to +1; i 2 and 3 are two columns
+		// and 1 are two rows above and below, with x from -1 to +1; i 2 and 3 are two columns
 		// right and left, with y from -1 to +1). That gives twelve candidates in a ring around the
 		// unit, without its corners.
 		int xOffset = 0;
@@ -481,7 +481,7 @@ public class AI : MonoBehaviour
 
 			// Inside hearing range it picks the candidate nearest the player. Outside that range
 			// it leaps at random.
-			if (distanceToplayer <= hearingDistance) 
+			if (distanceToPlayer <= hearingDistance) 
 			{
 				// The starting value only has to be larger than any on-screen distance, so the
 				// first candidate always wins the first comparison.
@@ -528,18 +528,18 @@ public class AI : MonoBehaviour
             yield return new WaitForSeconds (0.4f);
 
 			// The sprite jumps straight to the target tile while the leapUp animation hides it.
-			// The +70 lifts it so it stands on the tile rather than at the tile's centre.
-			unit.transform.localPosition = new Vector3 (gc.gridXPos[tileToLeapTo.x], gc.gridYPos[tileToLeapTo.y] + 70, 0f);
+			// unitTileOffset lifts it so it stands on the tile rather than at the tile's centre.
+			unit.transform.localPosition = new Vector3 (gc.gridXPos[tileToLeapTo.x], gc.gridYPos[tileToLeapTo.y] + gc.unitTileOffset, 0f);
 
 			if (unit.SWF) 
 			{
-				Renderer[] ren = unit.SWF.GetComponentsInChildren<Renderer> ();
+				Renderer[] renderers = unit.SWF.GetComponentsInChildren<Renderer> ();
 
-				for (int i = 0; i < ren.Length; i += 1) 
+				for (int i = 0; i < renderers.Length; i += 1) 
 				{
 					// Drawing two orders above the landing tile keeps the unit in front of that
 					// tile's sprite.
-					ren [i].sortingOrder = gc.grid [tileToLeapTo.x, tileToLeapTo.y].sprite.SortingOrder + 2;
+					renderers [i].sortingOrder = gc.grid [tileToLeapTo.x, tileToLeapTo.y].sprite.SortingOrder + 2;
 				}
 			}
 
@@ -630,34 +630,34 @@ public class AI : MonoBehaviour
 
 						if (gc.grid [unit.x + xOffset, unit.y + yOffset].unit != null) 
 						{
-							Unit un = gc.grid [unit.x + xOffset, unit.y + yOffset].unit;
+							Unit neighbour = gc.grid [unit.x + xOffset, unit.y + yOffset].unit;
 
-							un.transform.localPosition = new Vector3 (un.transform.localPosition.x, 
-								un.transform.localPosition.y + yLift, 0);
-							un.transform.DOLocalMove (new Vector3 (un.transform.localPosition.x, 
-								un.transform.localPosition.y - yLift, 0), 1.5f).SetEase (Ease.OutExpo);
+							neighbour.transform.localPosition = new Vector3 (neighbour.transform.localPosition.x, 
+								neighbour.transform.localPosition.y + yLift, 0);
+							neighbour.transform.DOLocalMove (new Vector3 (neighbour.transform.localPosition.x, 
+								neighbour.transform.localPosition.y - yLift, 0), 1.5f).SetEase (Ease.OutExpo);
 
-							unitsInvolvedInJump.Add (un);
+							unitsInvolvedInJump.Add (neighbour);
 							// A unit that is already stunned is not stunned again, so the stun is
 							// not toggled twice.
-							if (!un.isStunned) 
+							if (!neighbour.isStunned) 
 							{
-								StartCoroutine (un.stunUnit.CoToggleStun (un, true));
+								StartCoroutine (neighbour.stunUnit.CoToggleStun (neighbour, true));
 							}
 							// A non-flying unit standing next to the landing tile on lava is
 							// killed. isBusy is set first so it takes no further action while it
 							// dies.
-							if (gc.grid [unit.x + xOffset, unit.y + yOffset].type == Tile.Type.lava && !un.isFlying) 
+							if (gc.grid [unit.x + xOffset, unit.y + yOffset].type == Tile.Type.lava && !neighbour.isFlying) 
 							{
-								if (un.unitType == Unit.UnitType.enemyFlying) 
+								if (neighbour.unitType == Unit.UnitType.enemyFlying) 
 								{
 									// This achievement counts a flying-type enemy that is not
 									// currently flying when it dies in lava from the leap.
 									HighscoreAchievementManager.Instance.ReportAchievement (HighscoreAchievementManager.AchievementType.flyingLeap);
 								}
 
-								un.isBusy = true;
-								StartCoroutine (gc.CoKillUnit (un, Unit.DeathType.lava));
+								neighbour.isBusy = true;
+								StartCoroutine (gc.CoKillUnit (neighbour, Unit.DeathType.lava));
 							}
 						}
 					}

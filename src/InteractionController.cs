@@ -64,19 +64,11 @@ public class InteractionController : MonoBehaviour
 							GC.tutorialController.StartCoroutine(GC.tutorialController.CoNextTutorialStep());
 
 							// All highlights are cleared before the leap coroutine starts.
-							Tile t;
-							Tile[,] currentTileArray = GC.grid;
-							int x = currentTileArray.GetLength(0);
-							int y = currentTileArray.GetLength(1);
-							for (int i = 0; i < x; i++)
+							foreach (Tile t in GC.grid)
 							{
-								for (int j = 0; j < y; j++)
+								if (t.isHighlighted == true)
 								{
-									t = currentTileArray[i, j];
-									if (t.isHighlighted == true)
-									{
-										t.ToggleSelectionSprite(false, false, Tile.SelectionType.empty);
-									}
+									t.ToggleSelectionSprite(false, false, Tile.SelectionType.empty);
 								}
 							}
 
@@ -95,19 +87,11 @@ public class InteractionController : MonoBehaviour
 					}
 					else
 					{
-						Tile t;
-						Tile[,] currentTileArray = GC.grid;
-						int x = currentTileArray.GetLength(0);
-						int y = currentTileArray.GetLength(1);
-						for (int i = 0; i < x; i++)
+						foreach (Tile t in GC.grid)
 						{
-							for (int j = 0; j < y; j++)
+							if (t.isHighlighted == true)
 							{
-								t = currentTileArray[i, j];
-								if (t.isHighlighted == true)
-								{
-									t.ToggleSelectionSprite(false, false, Tile.SelectionType.empty);
-								}
+								t.ToggleSelectionSprite(false, false, Tile.SelectionType.empty);
 							}
 						}
 
@@ -117,19 +101,11 @@ public class InteractionController : MonoBehaviour
 				}
 				else
 				{
-					Tile t;
-					Tile[,] currentTileArray = GC.grid;
-					int x = currentTileArray.GetLength(0);
-					int y = currentTileArray.GetLength(1);
-					for (int i = 0; i < x; i++)
+					foreach (Tile t in GC.grid)
 					{
-						for (int j = 0; j < y; j++)
+						if (t.isHighlighted == true)
 						{
-							t = currentTileArray[i, j];
-							if (t.isHighlighted == true)
-							{
-								t.ToggleSelectionSprite(false, false, Tile.SelectionType.empty);
-							}
+							t.ToggleSelectionSprite(false, false, Tile.SelectionType.empty);
 						}
 					}
 
@@ -142,7 +118,7 @@ public class InteractionController : MonoBehaviour
 		
 	/// <summary>
 	/// This drives aiming for the shield bash, hook, throw and dash. It acts only while canTap is
-	/// set, the game is not paused, and an action other than leap or none is active.
+	/// set, the game is not paused, and an action other than leap or idle is active.
 	/// </summary>
 	void OnDrag(DragGesture gesture)
 	{
@@ -157,7 +133,8 @@ public class InteractionController : MonoBehaviour
 					dragDirSet = false;
 					currentTilesMoved = 0;
 					stopSelectionAt = 11;
-					// -1 lets the first count of the drag, including 0, be evaluated.
+					// -1 matches no count, so the first count of the drag is never skipped as
+					// already checked.
 					lastTileChecked = -1;
 					canDrag = true;
 				}
@@ -206,19 +183,11 @@ public class InteractionController : MonoBehaviour
 					if (canDrag == true)
 					{
 						// Highlights are cleared on release whether or not an action follows.
-						Tile t;
-						Tile[,] currentTileArray = GC.grid;
-						int x = currentTileArray.GetLength(0);
-						int y = currentTileArray.GetLength(1);
-						for (int i = 0; i < x; i++)
+						foreach (Tile t in GC.grid)
 						{
-							for (int j = 0; j < y; j++)
+							if (t.isHighlighted == true)
 							{
-								t = currentTileArray[i, j];
-								if (t.isHighlighted == true)
-								{
-									t.ToggleSelectionSprite(false, false, Tile.SelectionType.empty);
-								}
+								t.ToggleSelectionSprite(false, false, Tile.SelectionType.empty);
 							}
 						}
 
@@ -489,7 +458,7 @@ public class InteractionController : MonoBehaviour
 			posDragDist *= -1;
 		}
 
-		dragSpeed -= posDragDist * 0.08f; // The longer you drag, the bigger the tile size will become, the more tiles it will move
+		dragSpeed -= posDragDist * 0.08f; // The longer you drag, the shorter the drag per tile becomes, the more tiles it will move
 
 		// Worked example: a 100-unit drag gives dragSpeed 128 - 8 = 120, and 100 / 120 ≈ 0.83
 		// rounds to 1 tile. A 300-unit drag gives 104, and ≈ 2.88 rounds to 3 tiles. The sign is
@@ -557,19 +526,11 @@ public class InteractionController : MonoBehaviour
 										// down keep the current facing.
 										GC.player.GetComponent<Player>().Turn("left");
 
-										Tile t;
-										Tile[,] currentTileArray = GC.grid;
-										int x = currentTileArray.GetLength(0);
-										int y = currentTileArray.GetLength(1);
-										for (int l = 0; l < x; l++)
+										foreach (Tile t in GC.grid)
 										{
-											for (int j = 0; j < y; j++)
+											if (t.x >= GC.player.x - i && t.x < GC.player.x && t.y == GC.player.y)
 											{
-												t = currentTileArray[l, j];
-												if (t.x >= GC.player.x - i && t.x < GC.player.x && t.y == GC.player.y)
-												{
-													t.ToggleSelectionSprite(true, false, Tile.SelectionType.empty);
-												}
+												t.ToggleSelectionSprite(true, false, Tile.SelectionType.empty);
 											}
 										}
 									}
@@ -582,19 +543,11 @@ public class InteractionController : MonoBehaviour
 										currentTilesMoved = i;
 										moveDir = Unit.MoveDir.left;
 
-										Tile t;
-										Tile[,] currentTileArray = GC.grid;
-										int x = currentTileArray.GetLength(0);
-										int y = currentTileArray.GetLength(1);
-										for (int l = 0; l < x; l++)
+										foreach (Tile t in GC.grid)
 										{
-											for (int j = 0; j < y; j++)
+											if (t.x >= GC.player.x - i && t.x < GC.player.x && t.y == GC.player.y)
 											{
-												t = currentTileArray[l, j];
-												if (t.x >= GC.player.x - i && t.x < GC.player.x && t.y == GC.player.y)
-												{
-													t.ToggleSelectionSprite(true, false, Tile.SelectionType.empty);
-												}
+												t.ToggleSelectionSprite(true, false, Tile.SelectionType.empty);
 											}
 										}
 
@@ -615,20 +568,12 @@ public class InteractionController : MonoBehaviour
 							{
 								// Past the stop point the whole grid is cleared. Only the tiles up
 								// to stopSelectionAt - 1 are drawn again.
-								Tile t;
-								Tile[,] currentTileArray = GC.grid;
-								int x = currentTileArray.GetLength(0);
-								int y = currentTileArray.GetLength(1);
-								for (int l = 0; l < x; l++)
+								foreach (Tile t in GC.grid)
 								{
-									for (int j = 0; j < y; j++)
+									t.ToggleSelectionSprite(false, false, Tile.SelectionType.empty);
+									if (t.x >= GC.player.x - (stopSelectionAt - 1) && t.x < GC.player.x && t.y == GC.player.y)
 									{
-										t = currentTileArray[l, j];
-										t.ToggleSelectionSprite(false, false, Tile.SelectionType.empty);
-										if (t.x >= GC.player.x - (stopSelectionAt - 1) && t.x < GC.player.x && t.y == GC.player.y)
-										{
-											t.ToggleSelectionSprite(true, false, Tile.SelectionType.empty);
-										}
+										t.ToggleSelectionSprite(true, false, Tile.SelectionType.empty);
 									}
 								}
 							}
@@ -641,19 +586,11 @@ public class InteractionController : MonoBehaviour
 						// release then does nothing.
 						currentTilesMoved = tilesMoved;
 
-						Tile t;
-						Tile[,] currentTileArray = GC.grid;
-						int x = currentTileArray.GetLength(0);
-						int y = currentTileArray.GetLength(1);
-						for (int i = 0; i < x; i++)
+						foreach (Tile t in GC.grid)
 						{
-							for (int j = 0; j < y; j++)
+							if (t.x < GC.player.x - tilesMoved && t.y == GC.player.y)
 							{
-								t = currentTileArray[i, j];
-								if (t.x < GC.player.x - tilesMoved && t.y == GC.player.y)
-								{
-									t.ToggleSelectionSprite(false, false, Tile.SelectionType.empty);
-								}
+								t.ToggleSelectionSprite(false, false, Tile.SelectionType.empty);
 							}
 						}
 
@@ -713,19 +650,11 @@ public class InteractionController : MonoBehaviour
 										currentTilesMoved = i;
 										moveDir = Unit.MoveDir.right;
 
-										Tile t;
-										Tile[,] currentTileArray = GC.grid;
-										int x = currentTileArray.GetLength(0);
-										int y = currentTileArray.GetLength(1);
-										for (int l = 0; l < x; l++)
+										foreach (Tile t in GC.grid)
 										{
-											for (int j = 0; j < y; j++)
+											if (t.x <= GC.player.x + i && t.x > GC.player.x && t.y == GC.player.y)
 											{
-												t = currentTileArray[l, j];
-												if (t.x <= GC.player.x + i && t.x > GC.player.x && t.y == GC.player.y)
-												{
-													t.ToggleSelectionSprite(true, false, Tile.SelectionType.empty);
-												}
+												t.ToggleSelectionSprite(true, false, Tile.SelectionType.empty);
 											}
 										}
 
@@ -738,19 +667,11 @@ public class InteractionController : MonoBehaviour
 										currentTilesMoved = i;
 										moveDir = Unit.MoveDir.right;
 
-										Tile t;
-										Tile[,] currentTileArray = GC.grid;
-										int x = currentTileArray.GetLength(0);
-										int y = currentTileArray.GetLength(1);
-										for (int l = 0; l < x; l++)
+										foreach (Tile t in GC.grid)
 										{
-											for (int j = 0; j < y; j++)
+											if (t.x <= GC.player.x + i && t.x > GC.player.x && t.y == GC.player.y)
 											{
-												t = currentTileArray[l, j];
-												if (t.x <= GC.player.x + i && t.x > GC.player.x && t.y == GC.player.y)
-												{
-													t.ToggleSelectionSprite(true, false, Tile.SelectionType.empty);
-												}
+												t.ToggleSelectionSprite(true, false, Tile.SelectionType.empty);
 											}
 										}
 
@@ -765,20 +686,12 @@ public class InteractionController : MonoBehaviour
 							}
 							else
 							{
-								Tile t;
-								Tile[,] currentTileArray = GC.grid;
-								int x = currentTileArray.GetLength(0);
-								int y = currentTileArray.GetLength(1);
-								for (int l = 0; l < x; l++)
+								foreach (Tile t in GC.grid)
 								{
-									for (int j = 0; j < y; j++)
+									t.ToggleSelectionSprite(false, false, Tile.SelectionType.empty);
+									if (t.x <= GC.player.x + (stopSelectionAt - 1) && t.x > GC.player.x && t.y == GC.player.y)
 									{
-										t = currentTileArray[l, j];
-										t.ToggleSelectionSprite(false, false, Tile.SelectionType.empty);
-										if (t.x <= GC.player.x + (stopSelectionAt - 1) && t.x > GC.player.x && t.y == GC.player.y)
-										{
-											t.ToggleSelectionSprite(true, false, Tile.SelectionType.empty);
-										}
+										t.ToggleSelectionSprite(true, false, Tile.SelectionType.empty);
 									}
 								}
 							}
@@ -788,19 +701,11 @@ public class InteractionController : MonoBehaviour
 					{
 						currentTilesMoved = tilesMoved;
 
-						Tile t;
-						Tile[,] currentTileArray = GC.grid;
-						int x = currentTileArray.GetLength(0);
-						int y = currentTileArray.GetLength(1);
-						for (int i = 0; i < x; i++)
+						foreach (Tile t in GC.grid)
 						{
-							for (int j = 0; j < y; j++)
+							if (t.x > GC.player.x + tilesMoved && t.y == GC.player.y)
 							{
-								t = currentTileArray[i, j];
-								if (t.x > GC.player.x + tilesMoved && t.y == GC.player.y)
-								{
-									t.ToggleSelectionSprite(false, false, Tile.SelectionType.empty);
-								}
+								t.ToggleSelectionSprite(false, false, Tile.SelectionType.empty);
 							}
 						}
 
@@ -859,19 +764,11 @@ public class InteractionController : MonoBehaviour
 										currentTilesMoved = i;
 										moveDir = Unit.MoveDir.up;
 
-										Tile t;
-										Tile[,] currentTileArray = GC.grid;
-										int x = currentTileArray.GetLength(0);
-										int y = currentTileArray.GetLength(1);
-										for (int l = 0; l < x; l++)
+										foreach (Tile t in GC.grid)
 										{
-											for (int j = 0; j < y; j++)
+											if (t.y >= GC.player.y - i && t.y < GC.player.y && t.x == GC.player.x)
 											{
-												t = currentTileArray[l, j];
-												if (t.y >= GC.player.y - i && t.y < GC.player.y && t.x == GC.player.x)
-												{
-													t.ToggleSelectionSprite(true, false, Tile.SelectionType.empty);
-												}
+												t.ToggleSelectionSprite(true, false, Tile.SelectionType.empty);
 											}
 										}
 									}
@@ -882,19 +779,11 @@ public class InteractionController : MonoBehaviour
 										currentTilesMoved = i;
 										moveDir = Unit.MoveDir.up;
 
-										Tile t;
-										Tile[,] currentTileArray = GC.grid;
-										int x = currentTileArray.GetLength(0);
-										int y = currentTileArray.GetLength(1);
-										for (int l = 0; l < x; l++)
+										foreach (Tile t in GC.grid)
 										{
-											for (int j = 0; j < y; j++)
+											if (t.y >= GC.player.y - i && t.y < GC.player.y && t.x == GC.player.x)
 											{
-												t = currentTileArray[l, j];
-												if (t.y >= GC.player.y - i && t.y < GC.player.y && t.x == GC.player.x)
-												{
-													t.ToggleSelectionSprite(true, false, Tile.SelectionType.empty);
-												}
+												t.ToggleSelectionSprite(true, false, Tile.SelectionType.empty);
 											}
 										}
 									}
@@ -906,20 +795,12 @@ public class InteractionController : MonoBehaviour
 							}
 							else
 							{
-								Tile t;
-								Tile[,] currentTileArray = GC.grid;
-								int x = currentTileArray.GetLength(0);
-								int y = currentTileArray.GetLength(1);
-								for (int l = 0; l < x; l++)
+								foreach (Tile t in GC.grid)
 								{
-									for (int j = 0; j < y; j++)
+									t.ToggleSelectionSprite(false, false, Tile.SelectionType.empty);
+									if (t.y >= GC.player.y - (stopSelectionAt - 1) && t.y < GC.player.y && t.x == GC.player.x)
 									{
-										t = currentTileArray[l, j];
-										t.ToggleSelectionSprite(false, false, Tile.SelectionType.empty);
-										if (t.y >= GC.player.y - (stopSelectionAt - 1) && t.y < GC.player.y && t.x == GC.player.x)
-										{
-											t.ToggleSelectionSprite(true, false, Tile.SelectionType.empty);
-										}
+										t.ToggleSelectionSprite(true, false, Tile.SelectionType.empty);
 									}
 								}
 							}
@@ -929,19 +810,11 @@ public class InteractionController : MonoBehaviour
 					{
 						currentTilesMoved = tilesMoved;
 
-						Tile t;
-						Tile[,] currentTileArray = GC.grid;
-						int x = currentTileArray.GetLength(0);
-						int y = currentTileArray.GetLength(1);
-						for (int i = 0; i < x; i++)
+						foreach (Tile t in GC.grid)
 						{
-							for (int j = 0; j < y; j++)
+							if (t.y < GC.player.y - tilesMoved && t.x == GC.player.x)
 							{
-								t = currentTileArray[i, j];
-								if (t.y < GC.player.y - tilesMoved && t.x == GC.player.x)
-								{
-									t.ToggleSelectionSprite(false, false, Tile.SelectionType.empty);
-								}
+								t.ToggleSelectionSprite(false, false, Tile.SelectionType.empty);
 							}
 						}
 
@@ -999,19 +872,11 @@ public class InteractionController : MonoBehaviour
 										currentTilesMoved = i;
 										moveDir = Unit.MoveDir.down;
 
-										Tile t;
-										Tile[,] currentTileArray = GC.grid;
-										int x = currentTileArray.GetLength(0);
-										int y = currentTileArray.GetLength(1);
-										for (int l = 0; l < x; l++)
+										foreach (Tile t in GC.grid)
 										{
-											for (int j = 0; j < y; j++)
+											if (t.y <= GC.player.y + i && t.y > GC.player.y && t.x == GC.player.x)
 											{
-												t = currentTileArray[l, j];
-												if (t.y <= GC.player.y + i && t.y > GC.player.y && t.x == GC.player.x)
-												{
-													t.ToggleSelectionSprite(true, false, Tile.SelectionType.empty);
-												}
+												t.ToggleSelectionSprite(true, false, Tile.SelectionType.empty);
 											}
 										}
 									}
@@ -1022,19 +887,11 @@ public class InteractionController : MonoBehaviour
 										currentTilesMoved = i;
 										moveDir = Unit.MoveDir.down;
 
-										Tile t;
-										Tile[,] currentTileArray = GC.grid;
-										int x = currentTileArray.GetLength(0);
-										int y = currentTileArray.GetLength(1);
-										for (int l = 0; l < x; l++)
+										foreach (Tile t in GC.grid)
 										{
-											for (int j = 0; j < y; j++)
+											if (t.y <= GC.player.y + i && t.y > GC.player.y && t.x == GC.player.x)
 											{
-												t = currentTileArray[l, j];
-												if (t.y <= GC.player.y + i && t.y > GC.player.y && t.x == GC.player.x)
-												{
-													t.ToggleSelectionSprite(true, false, Tile.SelectionType.empty);
-												}
+												t.ToggleSelectionSprite(true, false, Tile.SelectionType.empty);
 											}
 										}
 									}
@@ -1046,20 +903,12 @@ public class InteractionController : MonoBehaviour
 							}
 							else
 							{
-								Tile t;
-								Tile[,] currentTileArray = GC.grid;
-								int x = currentTileArray.GetLength(0);
-								int y = currentTileArray.GetLength(1);
-								for (int l = 0; l < x; l++)
+								foreach (Tile t in GC.grid)
 								{
-									for (int j = 0; j < y; j++)
+									t.ToggleSelectionSprite(false, false, Tile.SelectionType.empty);
+									if (t.y <= GC.player.y + (stopSelectionAt - 1) && t.y > GC.player.y && t.x == GC.player.x)
 									{
-										t = currentTileArray[l, j];
-										t.ToggleSelectionSprite(false, false, Tile.SelectionType.empty);
-										if (t.y <= GC.player.y + (stopSelectionAt - 1) && t.y > GC.player.y && t.x == GC.player.x)
-										{
-											t.ToggleSelectionSprite(true, false, Tile.SelectionType.empty);
-										}
+										t.ToggleSelectionSprite(true, false, Tile.SelectionType.empty);
 									}
 								}
 							}
@@ -1069,19 +918,11 @@ public class InteractionController : MonoBehaviour
 					{
 						currentTilesMoved = tilesMoved;
 
-						Tile t;
-						Tile[,] currentTileArray = GC.grid;
-						int x = currentTileArray.GetLength(0);
-						int y = currentTileArray.GetLength(1);
-						for (int i = 0; i < x; i++)
+						foreach (Tile t in GC.grid)
 						{
-							for (int j = 0; j < y; j++)
+							if (t.y > GC.player.y + tilesMoved && t.x == GC.player.x)
 							{
-								t = currentTileArray[i, j];
-								if (t.y > GC.player.y + tilesMoved && t.x == GC.player.x)
-								{
-									t.ToggleSelectionSprite(false, false, Tile.SelectionType.empty);
-								}
+								t.ToggleSelectionSprite(false, false, Tile.SelectionType.empty);
 							}
 						}
 
@@ -1111,8 +952,7 @@ public class InteractionController : MonoBehaviour
 		Unit unit = GC.player;
 		if (active == true)
 		{
-			int xChange = 0, yChange = 0;
-			Tile currentTile;
+			int yOffset = 0, xOffset = 0;
 
 			// Each pass sets the start of one strip, and the inner loop below steps along it three
 			// times.
@@ -1121,47 +961,45 @@ public class InteractionController : MonoBehaviour
 				switch (i)
 				{
 					case 0:
-						xChange = -2; yChange = -1;
+						yOffset = -2; xOffset = -1;
 						break;
 					case 1:
-						xChange = 2; yChange = -1;
+						yOffset = 2; xOffset = -1;
 						break;
 					case 2:
-						xChange = -1; yChange = 2;
+						yOffset = -1; xOffset = 2;
 						break;
 					case 3:
-						xChange = -1; yChange = -2;
+						yOffset = -1; xOffset = -2;
 						break;
 				}
 
 				for (int j = 0; j < 3; j++)
 				{
-					// xChange is added to y and yChange to x. With the player at (4, 4) the twelve
-					// candidates are x 3..5 at y 2 and at y 6, and y 3..5 at x 2 and at x 6: a
-					// three-wide strip two tiles away on each side. Only empty tiles with no unit
-					// on them are highlighted.
-					if (unit.y + xChange >= 0 && unit.y + xChange < GC.gridHeight
-					 && unit.x + yChange >= 0 && unit.x + yChange < GC.gridWidth
-					 && GC.grid[unit.x + yChange, unit.y + xChange].type == Tile.Type.empty
-					 && GC.grid[unit.x + yChange, unit.y + xChange].unit == null)
+					// With the player at (4, 4) the twelve candidates are x 3..5 at y 2 and at y 6,
+					// and y 3..5 at x 2 and at x 6: a three-wide strip two tiles away on each side.
+					// Only empty tiles with no unit on them are highlighted.
+					if (unit.y + yOffset >= 0 && unit.y + yOffset < GC.gridHeight
+					 && unit.x + xOffset >= 0 && unit.x + xOffset < GC.gridWidth
+					 && GC.grid[unit.x + xOffset, unit.y + yOffset].type == Tile.Type.empty
+					 && GC.grid[unit.x + xOffset, unit.y + yOffset].unit == null)
 					{
-						currentTile = GC.grid[unit.x + yChange, unit.y + xChange];
-						currentTile.ToggleSelectionSprite(true, false, Tile.SelectionType.empty);
+						GC.grid[unit.x + xOffset, unit.y + yOffset].ToggleSelectionSprite(true, false, Tile.SelectionType.empty);
 					}
 
 					switch (i)
 					{
 						case 0:
-							yChange++;
+							xOffset++;
 							break;
 						case 1:
-							yChange++;
+							xOffset++;
 							break;
 						case 2:
-							xChange++;
+							yOffset++;
 							break;
 						case 3:
-							xChange++;
+							yOffset++;
 							break;
 					}
 				}
@@ -1169,19 +1007,11 @@ public class InteractionController : MonoBehaviour
 		}
 		else
 		{
-			Tile t;
-			Tile[,] currentTileArray = GC.grid;
-			int x = currentTileArray.GetLength(0);
-			int y = currentTileArray.GetLength(1);
-			for (int i = 0; i < x; i++)
+			foreach (Tile t in GC.grid)
 			{
-				for (int j = 0; j < y; j++)
+				if (t.isHighlighted == true)
 				{
-					t = currentTileArray[i, j];
-					if (t.isHighlighted == true)
-					{
-						t.ToggleSelectionSprite(false, false, Tile.SelectionType.empty);
-					}
+					t.ToggleSelectionSprite(false, false, Tile.SelectionType.empty);
 				}
 			}
 		}
