@@ -42,9 +42,9 @@ public class LevelController : MonoBehaviour {
             levelIndexes.Add(i);
         }
 
-        // Quadrant a picks the offset: 0 top-left (0,0), 1 (5,0), 2 (0,5), 3 (5,5).
-        for (int a = 0; a < 4; a++) {
-            switch (a) {
+        // The quadrant index picks the offset: 0 top-left (0,0), 1 (5,0), 2 (0,5), 3 (5,5).
+        for (int quadrant = 0; quadrant < 4; quadrant++) {
+            switch (quadrant) {
                 case 0:
                     startX = 0;
                     startY = 0;
@@ -82,7 +82,7 @@ public class LevelController : MonoBehaviour {
             }
             else {
                 // Tutorial uses its own fixed part per quadrant and ignores the random pool.
-                level = GC.tutorialController.levelParts[a];
+                level = GC.tutorialController.levelParts[quadrant];
             }
 
 
@@ -95,7 +95,7 @@ public class LevelController : MonoBehaviour {
                     nextTile.transform.parent = GC.tileAnchor;
                     // Tiles sit 44 units above the grid row position; lava below shifts a further
                     // 35 down.
-                    nextTile.transform.localPosition = new Vector3(GC.gridXPos[x], (float)GC.gridYPos[y] + (44.0f), 0);
+                    nextTile.transform.localPosition = new Vector3(GC.gridXPos[x], GC.gridYPos[y] + 44f, 0);
 
                     GC.grid[x, y] = nextTile;
                     nextTile.ID = GC.GetID();
@@ -109,7 +109,7 @@ public class LevelController : MonoBehaviour {
                         //Floor
                         case 0:
                             nextTile.type = Tile.Type.floor;
-                            nextTile.sprite.SetSprite("tileFloor" + (Random.Range(0, 5)));
+                            nextTile.sprite.SetSprite("tileFloor" + Random.Range(0, 5));
                             // On the last depth the gold sprite replaces the random one, so the
                             // Random.Range call above still runs and keeps draw counts equal.
                             if (GC.depth == GC.maxDepth) {
@@ -230,7 +230,7 @@ public class LevelController : MonoBehaviour {
                         //Floor Rune
                         case 4:
                             nextTile.type = Tile.Type.floor;
-                            nextTile.sprite.SetSprite("tileFloor" + (Random.Range(0, 5)));
+                            nextTile.sprite.SetSprite("tileFloor" + Random.Range(0, 5));
                             if (GC.depth == GC.maxDepth) {
                                 nextTile.sprite.SetSprite("tileFloor_Gold");
                             }
@@ -240,8 +240,8 @@ public class LevelController : MonoBehaviour {
 
                             RuneTile runeTile = nextTile.gameObject.AddComponent<RuneTile>();
                             runeTile.tile = nextTile;
-                            // The false argument is passed as is; setup is awaited before the tile
-                            // is named.
+                            // false skips the pop-in animation, so the rune shows at full size;
+                            // setup is awaited before the tile is named.
                             runeTile.Setup(false);
 
                             while (!runeTile.setupDone) {
@@ -344,8 +344,8 @@ public class LevelController : MonoBehaviour {
                 if (GC.grid[i, j].type == Tile.Type.lava) {
                     GC.grid[i, j].lavaParticle.GetComponent<SortingLayerExposed>().UpdateOrder(currentOrder + 3);
 
-                    Renderer[] swfChild = GC.grid[i, j].swf.GetComponentsInChildren<Renderer>();
-                    foreach (var child in swfChild) {
+                    Renderer[] swfRenderers = GC.grid[i, j].swf.GetComponentsInChildren<Renderer>();
+                    foreach (var child in swfRenderers) {
                         child.sortingOrder = currentOrder;
                     }
                 }
@@ -487,14 +487,14 @@ public class LevelController : MonoBehaviour {
                     // sprite.
                     if ((i - 1) >= 0) {
                         if (GC.grid[i - 1, j].type == Tile.Type.wall) {
-                            GC.grid[i, j].sprite.SetSprite("tileFloorWall" + (Random.Range(0, 5)));
+                            GC.grid[i, j].sprite.SetSprite("tileFloorWall" + Random.Range(0, 5));
                             if (GC.depth == GC.maxDepth) {
                                 GC.grid[i, j].sprite.SetSprite("tileFloorWall_Gold");
                             }
                         }
                     }
                     else {
-                        GC.grid[i, j].sprite.SetSprite("tileFloorWall" + (Random.Range(0, 5)));
+                        GC.grid[i, j].sprite.SetSprite("tileFloorWall" + Random.Range(0, 5));
                         if (GC.depth == GC.maxDepth) {
                             GC.grid[i, j].sprite.SetSprite("tileFloorWall_Gold");
                         }
@@ -557,7 +557,7 @@ public class LevelController : MonoBehaviour {
         if (GC.depth == GC.maxDepth) {
             tk2dSprite chest = PoolManager.Pools["Pool"].Spawn("chest").GetComponent<tk2dSprite>();
             chest.transform.parent = GC.unitAnchor;
-            chest.transform.localPosition = new Vector3(GC.gridXPos[tileToSpawn.x], (float)GC.gridYPos[tileToSpawn.y] + (90.0f), 0);
+            chest.transform.localPosition = new Vector3(GC.gridXPos[tileToSpawn.x], GC.gridYPos[tileToSpawn.y] + 90f, 0);
             chest.SortingOrder = tileToSpawn.sprite.SortingOrder + 1;
 
             chest.transform.Find("chestParticle").GetComponent<SortingLayerExposed>().UpdateOrder(chest.SortingOrder + 1);
@@ -597,8 +597,8 @@ public class LevelController : MonoBehaviour {
 
         //Leap player to tile
 
-        GAF.Core.GAFMovieClip[] playerChild = GC.player.SWF.GetComponentsInChildren<GAF.Core.GAFMovieClip>();
-        foreach (var child in playerChild) {
+        GAF.Core.GAFMovieClip[] playerClips = GC.player.SWF.GetComponentsInChildren<GAF.Core.GAFMovieClip>();
+        foreach (var child in playerClips) {
             // Resets any colour offset on the hero's clips before the hero reappears.
             child.setColorAndOffset(new Color(1, 1, 1, 1), Vector4.zero);
         }
@@ -613,12 +613,12 @@ public class LevelController : MonoBehaviour {
         AudioController.Play("jumpSwoosh");
         GC.player.transform.DOLocalMove(new Vector3(GC.player.transform.localPosition.x, GC.player.transform.localPosition.y - 100, GC.player.transform.localPosition.z), 0.1f).SetEase(Ease.Linear);
 
-        SortingLayerExposed leapP = PoolManager.Pools["Pool"].Spawn("leapParticle").GetComponent<SortingLayerExposed>();
-        leapP.transform.parent = GC.tileAnchor.transform;
-        leapP.transform.localPosition = GC.grid[GC.player.x, GC.player.y].transform.localPosition;
+        SortingLayerExposed leapParticle = PoolManager.Pools["Pool"].Spawn("leapParticle").GetComponent<SortingLayerExposed>();
+        leapParticle.transform.parent = GC.tileAnchor.transform;
+        leapParticle.transform.localPosition = GC.grid[GC.player.x, GC.player.y].transform.localPosition;
         // Leap particle draws 25 orders above the highest grid row.
-        leapP.order = GC.layerManager.GetNextHighestSortingLayer() + 25;
-        leapP.UpdateOrder(0);
+        leapParticle.order = GC.layerManager.GetNextHighestSortingLayer() + 25;
+        leapParticle.UpdateOrder(0);
 
         GC.Shake(10, 0.5f);
 

@@ -199,8 +199,8 @@ public class MoveUnit : MonoBehaviour
                 {
                     AudioController.Play("jumpImpact");
                     GC.Shake(10f, 0.15f);
-                    int tempX = 0;
-                    int tempY = 0;
+                    int offsetX = 0;
+                    int offsetY = 0;
                     List<Unit> impactedUnits = new List<Unit>();
                     // The eight neighbours are visited clockwise from the tile above (0,-1): up,
                     // up-right, right, down-right, down, down-left, left, up-left.
@@ -209,62 +209,62 @@ public class MoveUnit : MonoBehaviour
                         switch (i)
                         {
                             case 0:
-                                tempX = 0;
-                                tempY = -1;
+                                offsetX = 0;
+                                offsetY = -1;
                                 break;
                             case 1:
-                                tempX = 1;
-                                tempY = -1;
+                                offsetX = 1;
+                                offsetY = -1;
                                 break;
                             case 2:
-                                tempX = 1;
-                                tempY = 0;
+                                offsetX = 1;
+                                offsetY = 0;
                                 break;
                             case 3:
-                                tempX = 1;
-                                tempY = 1;
+                                offsetX = 1;
+                                offsetY = 1;
                                 break;
                             case 4:
-                                tempX = 0;
-                                tempY = 1;
+                                offsetX = 0;
+                                offsetY = 1;
                                 break;
                             case 5:
-                                tempX = -1;
-                                tempY = 1;
+                                offsetX = -1;
+                                offsetY = 1;
                                 break;
                             case 6:
-                                tempX = -1;
-                                tempY = 0;
+                                offsetX = -1;
+                                offsetY = 0;
                                 break;
                             case 7:
-                                tempX = -1;
-                                tempY = -1;
+                                offsetX = -1;
+                                offsetY = -1;
                                 break;
                         }
 
                         // Neighbours off the grid are skipped. On a corner tile only 3 of the 8
                         // get the impact.
-                        if (unit.y + tempY >= 0 && unit.y + tempY < GC.gridHeight && unit.x + tempX >= 0 && unit.x + tempX < GC.gridWidth)
+                        if (unit.y + offsetY >= 0 && unit.y + offsetY < GC.gridHeight && unit.x + offsetX >= 0 && unit.x + offsetX < GC.gridWidth)
                         {
                             var distanceToCover = 25f;
                             // The tile sprite is raised 25 units, then eased back down over 1.5 s.
                             // The target is read after the raise, so it lands back at its first
                             // height: y0 + 25 - 25 = y0.
-                            GC.grid[unit.x + tempX, unit.y + tempY].sprite.transform.localPosition = new Vector3(GC.grid[unit.x + tempX, unit.y + tempY].sprite.transform.localPosition.x, GC.grid[unit.x + tempX, unit.y + tempY].sprite.transform.localPosition.y + distanceToCover, 0);
-                            GC.grid[unit.x + tempX, unit.y + tempY].sprite.transform.DOLocalMove(new Vector3(GC.grid[unit.x + tempX, unit.y + tempY].sprite.transform.localPosition.x, GC.grid[unit.x + tempX, unit.y + tempY].sprite.transform.localPosition.y - distanceToCover, 0), 1.5f).SetEase(Ease.OutElastic);
+                            GC.grid[unit.x + offsetX, unit.y + offsetY].sprite.transform.localPosition = new Vector3(GC.grid[unit.x + offsetX, unit.y + offsetY].sprite.transform.localPosition.x, GC.grid[unit.x + offsetX, unit.y + offsetY].sprite.transform.localPosition.y + distanceToCover, 0);
+                            GC.grid[unit.x + offsetX, unit.y + offsetY].sprite.transform.DOLocalMove(new Vector3(GC.grid[unit.x + offsetX, unit.y + offsetY].sprite.transform.localPosition.x, GC.grid[unit.x + offsetX, unit.y + offsetY].sprite.transform.localPosition.y - distanceToCover, 0), 1.5f).SetEase(Ease.OutElastic);
 
-                            if (GC.grid[unit.x + tempX, unit.y + tempY].type == Tile.Type.lava)
+                            if (GC.grid[unit.x + offsetX, unit.y + offsetY].type == Tile.Type.lava)
                             {
                                 var newLeapParticle = PoolManager.Pools["Pool"].Spawn("leapParticle").GetComponent<SortingLayerExposed>();
                                 newLeapParticle.transform.parent = GC.tileAnchor.transform;
-                                newLeapParticle.transform.localPosition = GC.grid[unit.x + tempX, unit.y + tempY].transform.localPosition; 
+                                newLeapParticle.transform.localPosition = GC.grid[unit.x + offsetX, unit.y + offsetY].transform.localPosition; 
                                 newLeapParticle.order = GC.layerManager.GetNextHighestSortingLayer() + 25;
                                 newLeapParticle.UpdateOrder(0);
                             }
 
-                            if (GC.grid[unit.x + tempX, unit.y + tempY].unit != null)
+                            if (GC.grid[unit.x + offsetX, unit.y + offsetY].unit != null)
                             {
-                                var impactedUnit = GC.grid[unit.x + tempX, unit.y + tempY].unit;
+                                var impactedUnit = GC.grid[unit.x + offsetX, unit.y + offsetY].unit;
                                 impactedUnit.transform.localPosition = new Vector3(impactedUnit.transform.localPosition.x, impactedUnit.transform.localPosition.y + distanceToCover, 0);
                                 impactedUnit.transform.DOLocalMove(new Vector3(impactedUnit.transform.localPosition.x, impactedUnit.transform.localPosition.y - distanceToCover, 0), 1.5f).SetEase(Ease.OutElastic);
                                 impactedUnits.Add(impactedUnit);
@@ -278,7 +278,7 @@ public class MoveUnit : MonoBehaviour
                                 // A neighbour on lava dies only if it is not flying. Its stun has
                                 // already started, and isBusy is set so no other action picks it
                                 // up while it dies.
-                                if (GC.grid[unit.x + tempX, unit.y + tempY].type == Tile.Type.lava && !impactedUnit.isFlying)
+                                if (GC.grid[unit.x + offsetX, unit.y + offsetY].type == Tile.Type.lava && !impactedUnit.isFlying)
                                 {
                                         if (impactedUnit.unitType == Unit.UnitType.enemyFlying)
                                         {
@@ -621,29 +621,29 @@ public class MoveUnit : MonoBehaviour
                 // face, one moving left hits the right face, and so on.
                 if (tileToCheck.isSpikeWall)
                 {
-                    var spikeWallType = tileToCheck.GetComponent<SpikeWall>();
+                    var spikeWall = tileToCheck.GetComponent<SpikeWall>();
                     switch (dir)
                     {
                         case Unit.MoveDir.up:
-                            if (spikeWallType.hasSpikesBottom)
+                            if (spikeWall.hasSpikesBottom)
                             {
                                 hasHitSpikes = true;
                             }
                             break;
                         case Unit.MoveDir.down:
-                            if (spikeWallType.hasSpikesTop)
+                            if (spikeWall.hasSpikesTop)
                             {
                                 hasHitSpikes = true;
                             }
                             break;
                         case Unit.MoveDir.left:
-                            if (spikeWallType.hasSpikesRight)
+                            if (spikeWall.hasSpikesRight)
                             {
                                 hasHitSpikes = true;
                             }
                             break;
                         case Unit.MoveDir.right:
-                            if (spikeWallType.hasSpikesLeft)
+                            if (spikeWall.hasSpikesLeft)
                             {
                                 hasHitSpikes = true;
                             }

@@ -231,7 +231,7 @@ public class ResultMenuController : MonoBehaviour
     }
   }
 
-  void OnShareIntentCallback(bool isSuccsess, string msg)
+  void OnShareIntentCallback(bool isSuccess, string msg)
   {
     AndroidSocialGate.OnShareIntentCallback -= OnShareIntentCallback;
   }
@@ -245,14 +245,14 @@ public class ResultMenuController : MonoBehaviour
     {
       const string storeURL = "market://details?id=com.melnorix.enyo";
 
-      AndroidRateUsPopUp d = AndroidRateUsPopUp.Create(
+      AndroidRateUsPopUp ratePopUp = AndroidRateUsPopUp.Create(
           LanguageManager.GetText("game.rate.title"),
           LanguageManager.GetText("game.rate.message"),
           storeURL,
           LanguageManager.GetText("game.rate.rate"),
           LanguageManager.GetText("game.rate.remind"),
           LanguageManager.GetText("game.rate.decline"));
-      d.ActionComplete += onRatePopUpCloseAndroid;
+      ratePopUp.ActionComplete += onRatePopUpCloseAndroid;
     }
   }
 
@@ -341,26 +341,25 @@ public class ResultMenuController : MonoBehaviour
 
   string GetCombinedScore(bool win, int depth, int maxKillChain)
   {
-    int t = 1;
+    int result = 1;
     if (win)
     {
-      t = 2;
+      result = 2;
     }
-    string m = string.Empty;
+    string paddedChain = string.Empty;
     if (maxKillChain < 10)
     {
-      m = "00" + maxKillChain;
+      paddedChain = "00" + maxKillChain;
     }
     else if (maxKillChain < 100)
     {
-      m = "0" + maxKillChain;
+      paddedChain = "0" + maxKillChain;
     }
     else
     {
-      m = maxKillChain.ToString();
+      paddedChain = maxKillChain.ToString();
     }
-    string c = t.ToString() + string.Empty + depth.ToString() + string.Empty + m;
-    return c;
+    return result.ToString() + depth.ToString() + paddedChain;
   }
 
   bool twitterWon;
@@ -433,30 +432,30 @@ public class ResultMenuController : MonoBehaviour
       if (!string.IsNullOrEmpty(ObscuredPrefs.GetString("highscores" + ObscuredPrefs.GetString("gameMode"))))
       {
         highscores = JsonConvert.DeserializeObject<Highscores>(ObscuredPrefs.GetString("highscores" + ObscuredPrefs.GetString("gameMode")));
-        int t = 1;
+        int result = 1;
         if (win)
         {
-          t = 2;
+          result = 2;
         }
 
-        highscores.scores.Add(new Score(t, depth, maxKillChain, int.Parse(GetCombinedScore(win, depth, maxKillChain)), deathType.ToString()));
+        highscores.scores.Add(new Score(result, depth, maxKillChain, int.Parse(GetCombinedScore(win, depth, maxKillChain)), deathType.ToString()));
 
         List<Score> unsortedScores = new List<Score>(highscores.scores);
         List<Score> sortedScores = new List<Score>();
         for (int i = 0; i < highscores.scores.Count; i++)
         {
-          int highst = 0;
-          int highstIndex = 0;
+          int highest = 0;
+          int highestIndex = 0;
           for (int j = 0; j < unsortedScores.Count; j++)
           {
-            if (highst < unsortedScores[j].combinedScore)
+            if (highest < unsortedScores[j].combinedScore)
             {
-              highst = unsortedScores[j].combinedScore;
-              highstIndex = j;
+              highest = unsortedScores[j].combinedScore;
+              highestIndex = j;
             }
           }
-          sortedScores.Add(unsortedScores[highstIndex]);
-          unsortedScores.RemoveAt(highstIndex);
+          sortedScores.Add(unsortedScores[highestIndex]);
+          unsortedScores.RemoveAt(highestIndex);
         }
 
         highscores.scores = new List<Score>(sortedScores);
@@ -469,13 +468,13 @@ public class ResultMenuController : MonoBehaviour
       {
         highscores = new Highscores();
         highscores.scores = new List<Score>();
-        int t = 1;
+        int result = 1;
         if (win)
         {
-          t = 2;
+          result = 2;
         }
 
-        highscores.scores.Add(new Score(t, depth, maxKillChain, int.Parse(GetCombinedScore(win, depth, maxKillChain)), deathType.ToString()));
+        highscores.scores.Add(new Score(result, depth, maxKillChain, int.Parse(GetCombinedScore(win, depth, maxKillChain)), deathType.ToString()));
       }
 
       string json = JsonConvert.SerializeObject(highscores);
@@ -495,10 +494,10 @@ public class ResultMenuController : MonoBehaviour
         }
         else
         {
-          LoginRequestMenuController l = Instantiate(LoginRequestMenuPrefab).GetComponent<LoginRequestMenuController>();
-          l.transform.parent = GameController.Instance.gameAnchor;
-          l.transform.localPosition = new Vector3(0, 1500, -4f);
-          l.Display(int.Parse(GetCombinedScore(win, depth, maxKillChain)));
+          LoginRequestMenuController loginRequestMenu = Instantiate(LoginRequestMenuPrefab).GetComponent<LoginRequestMenuController>();
+          loginRequestMenu.transform.parent = GameController.Instance.gameAnchor;
+          loginRequestMenu.transform.localPosition = new Vector3(0, 1500, -4f);
+          loginRequestMenu.Display(int.Parse(GetCombinedScore(win, depth, maxKillChain)));
         }
       }
       else
@@ -508,7 +507,7 @@ public class ResultMenuController : MonoBehaviour
 
       if (upload)
       {
-        //! upload score in achievemnt
+        //! upload score to the leaderboard
         if (ObscuredPrefs.GetString("gameMode") == "normal")
         {
           HighscoreAchievementManager.Instance.SubmitScore(int.Parse(GetCombinedScore(win, depth, maxKillChain)), HighscoreAchievementManager.ScoreType.normal);
@@ -524,22 +523,22 @@ public class ResultMenuController : MonoBehaviour
       int y = -100;
       for (int i = 0; i < highscores.scores.Count; i++)
       {
-        ResultItemController s = Instantiate(resultItemPrefab).GetComponent<ResultItemController>();
-        s.transform.parent = content;
-        s.transform.localPosition = new Vector3(x, y, 101);
-        s.MoveToLayer(bg.SortingOrder);
-        s.rankText.SetText((i + 1).ToString() + ".");
-        s.playerText.SetText(string.Empty);
-        s.scoreText.SetText(highscores.scores[i].score.ToString());
-        s.depthText.SetText(highscores.scores[i].depth.ToString());
+        ResultItemController row = Instantiate(resultItemPrefab).GetComponent<ResultItemController>();
+        row.transform.parent = content;
+        row.transform.localPosition = new Vector3(x, y, 101);
+        row.MoveToLayer(bg.SortingOrder);
+        row.rankText.SetText((i + 1).ToString() + ".");
+        row.playerText.SetText(string.Empty);
+        row.scoreText.SetText(highscores.scores[i].score.ToString());
+        row.depthText.SetText(highscores.scores[i].depth.ToString());
 
         if (highscores.scores[i].result == 1)
         {
-          s.playerText.SetText(LanguageManager.GetText("result.desc.lose." + highscores.scores[i].deathtype.ToString()));
+          row.playerText.SetText(LanguageManager.GetText("result.desc.lose." + highscores.scores[i].deathtype.ToString()));
         }
         else
         {
-          s.playerText.SetText(LanguageManager.GetText("result.item.win." + ObscuredPrefs.GetString("gameMode")));
+          row.playerText.SetText(LanguageManager.GetText("result.item.win." + ObscuredPrefs.GetString("gameMode")));
         }
 
         y -= 180;
@@ -552,26 +551,26 @@ public class ResultMenuController : MonoBehaviour
     }
     else
     {
-      int t = 1;
+      int result = 1;
       if (win)
       {
-        t = 2;
+        result = 2;
       }
-      string m = string.Empty;
+      string paddedChain = string.Empty;
       if (maxKillChain < 10)
       {
-        m = "00" + maxKillChain;
+        paddedChain = "00" + maxKillChain;
       }
       else if (maxKillChain < 100)
       {
-        m = "0" + maxKillChain;
+        paddedChain = "0" + maxKillChain;
       }
       else
       {
-        m = maxKillChain.ToString();
+        paddedChain = maxKillChain.ToString();
       }
-      string c = t.ToString() + string.Empty + depth.ToString() + string.Empty + m;
-      StartCoroutine(CoUploadDailyScore(t, depth, maxKillChain, int.Parse(c), deathType.ToString()));
+      string combinedScore = result.ToString() + depth.ToString() + paddedChain;
+      StartCoroutine(CoUploadDailyScore(result, depth, maxKillChain, int.Parse(combinedScore), deathType.ToString()));
     }
 
     StartCoroutine(CoToggle(true));
@@ -579,7 +578,7 @@ public class ResultMenuController : MonoBehaviour
     CheckAppRated();
   }
 
-  IEnumerator CoUploadDailyScore(int result, int depth, int score, int combindScore, string deathtype)
+  IEnumerator CoUploadDailyScore(int result, int depth, int score, int combinedScore, string deathtype)
   {
     internetCheckDone = false;
     hasInternet = false;
@@ -593,9 +592,8 @@ public class ResultMenuController : MonoBehaviour
     {
       errorText.SetText(LanguageManager.GetText("error.upload"));
 
-      System.DateTime fixedDailyTime = default(DateTime);
-      fixedDailyTime = Convert.ToDateTime(ObscuredPrefs.GetString("fixedDailyTime"));
-      string infoString = ObscuredPrefs.GetString("ID") + "," + result + "," + depth + "," + score + "," + combindScore + "," + deathtype + "," + ObscuredPrefs.GetString("username") + "," + fixedDailyTime.Year + "-" + fixedDailyTime.Month + "-" + fixedDailyTime.Day;
+      DateTime fixedDailyTime = Convert.ToDateTime(ObscuredPrefs.GetString("fixedDailyTime"));
+      string infoString = ObscuredPrefs.GetString("ID") + "," + result + "," + depth + "," + score + "," + combinedScore + "," + deathtype + "," + ObscuredPrefs.GetString("username") + "," + fixedDailyTime.Year + "-" + fixedDailyTime.Month + "-" + fixedDailyTime.Day;
       string url = "http://www.melnorix.com/Hook/Daily/uploadDailyScore.php?info=" + WWW.EscapeURL(EncryptRJ256(sKy, sIV, infoString));
       WWW www = new WWW(url);
       yield return www;
@@ -617,8 +615,7 @@ public class ResultMenuController : MonoBehaviour
   {
     errorText.SetText(LanguageManager.GetText("error.loading"));
 
-    System.DateTime fixedDailyTime = default(DateTime);
-    fixedDailyTime = Convert.ToDateTime(ObscuredPrefs.GetString("fixedDailyTime"));
+    DateTime fixedDailyTime = Convert.ToDateTime(ObscuredPrefs.GetString("fixedDailyTime"));
     string url = "http://www.melnorix.com/Hook/Daily/displayDailyScores.php?year=" + fixedDailyTime.Year + "&month=" + fixedDailyTime.Month + "&day=" + fixedDailyTime.Day;
     WWW www = new WWW(url);
     yield return www;
@@ -637,14 +634,14 @@ public class ResultMenuController : MonoBehaviour
         int y = -100;
         for (int i = 0; i < scores.scores.Count; i++)
         {
-          ResultItemController s = Instantiate(resultItemPrefab).GetComponent<ResultItemController>();
-          s.transform.parent = content;
-          s.transform.localPosition = new Vector3(x, y, 101);
-          s.MoveToLayer(bg.SortingOrder);
-          s.rankText.SetText((i + 1).ToString() + ".");
-          s.playerText.SetText(scores.scores[i].playername);
-          s.scoreText.SetText(scores.scores[i].score.ToString());
-          s.depthText.SetText(scores.scores[i].depth.ToString());
+          ResultItemController row = Instantiate(resultItemPrefab).GetComponent<ResultItemController>();
+          row.transform.parent = content;
+          row.transform.localPosition = new Vector3(x, y, 101);
+          row.MoveToLayer(bg.SortingOrder);
+          row.rankText.SetText((i + 1).ToString() + ".");
+          row.playerText.SetText(scores.scores[i].playername);
+          row.scoreText.SetText(scores.scores[i].score.ToString());
+          row.depthText.SetText(scores.scores[i].depth.ToString());
 
           y -= 180;
         }
@@ -682,16 +679,16 @@ public class ResultMenuController : MonoBehaviour
       {
         hOffset = UIUtility.GetScreenOffset();
       }
-      transform.DOLocalMove(new Vector3(0, 0 - (UIUtility.GetScreenHeight() + hOffset) / 2f, 0 - 3), 0.3f).SetEase(Ease.InQuad);
+      transform.DOLocalMove(new Vector3(0, -(UIUtility.GetScreenHeight() + hOffset) / 2f, -3), 0.3f).SetEase(Ease.InQuad);
 
       yield return new WaitForSeconds(0.3f);
 
       GameController.Instance.Shake(12, 0.2f);
 
-      SortingLayerExposed mP = PoolManager.Pools["Pool"].Spawn("MenuParticles").GetComponent<SortingLayerExposed>();
-      mP.transform.parent = this.transform;
-      mP.transform.localPosition = Vector3.zero;
-      mP.UpdateOrder(bg.SortingOrder + 10);
+      SortingLayerExposed menuParticle = PoolManager.Pools["Pool"].Spawn("MenuParticles").GetComponent<SortingLayerExposed>();
+      menuParticle.transform.parent = this.transform;
+      menuParticle.transform.localPosition = Vector3.zero;
+      menuParticle.UpdateOrder(bg.SortingOrder + 10);
 
       HOTween.To(overlay, 1, "color", new Color(overlay.color.r, overlay.color.g, overlay.color.b, 0.5f), false, EaseType.EaseOutSine, 0);
     }
@@ -700,7 +697,7 @@ public class ResultMenuController : MonoBehaviour
       HOTween.To(overlay, 0.2f, "color", new Color(overlay.color.r, overlay.color.g, overlay.color.b, 0f), false, EaseType.EaseOutSine, 0);
 
       yield return new WaitForSeconds(0.2f);
-      transform.DOLocalMove(new Vector3(0, 2000, 0 - 3), 0.5f).SetEase(Ease.OutSine);
+      transform.DOLocalMove(new Vector3(0, 2000, -3), 0.5f).SetEase(Ease.OutSine);
 
       yield return new WaitForSeconds(0.5f);
 
