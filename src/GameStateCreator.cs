@@ -311,10 +311,10 @@ public class GameStateCreator : MonoBehaviour {
 							renderer.sortingOrder = GC.grid [player.x, player.y].sprite.SortingOrder + 2;
 						}
 
-						GAF.Core.GAFMovieClip[] allChildren = player.SWF.GetComponentsInChildren<GAF.Core.GAFMovieClip>();
-						foreach (GAF.Core.GAFMovieClip cc in allChildren)
+						GAF.Core.GAFMovieClip[] playerClips = player.SWF.GetComponentsInChildren<GAF.Core.GAFMovieClip>();
+						foreach (GAF.Core.GAFMovieClip clip in playerClips)
 						{
-							cc.setColorAndOffset(new Color (1,1,1,1), Vector4.zero);
+							clip.setColorAndOffset(new Color (1,1,1,1), Vector4.zero);
 						}
 						
 						GC.units.Add(player);
@@ -382,8 +382,8 @@ public class GameStateCreator : MonoBehaviour {
 						break;
 					default:
 						// Any unit type not handled above is treated as an enemy. An unlisted
-						// enemy type gets no SWF, so line 422 would dereference null. The
-						// if(enemy.SWF) check further down would not help.
+						// enemy type gets no SWF, so enemy.SWF.transform below would dereference
+						// null. The if(enemy.SWF) check further down would not help.
 						Unit enemy = PoolManager.Pools["Pool"].Spawn("Unit").GetComponent<Unit>();
 
 						enemy.unitType = (Unit.UnitType)gameState.tiles[i].unitType;

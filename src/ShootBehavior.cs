@@ -490,17 +490,17 @@ public class ShootBehavior : MonoBehaviour
 
                 case Unit.MoveDir.down:
                     projectile.sprite.SetSprite("projectileUp");
-                    projectile.sprite.FlipY = (true);
+                    projectile.sprite.FlipY = true;
                     y = +1;
                     break;
 
                 case Unit.MoveDir.left:
-                    projectile.sprite.FlipX = (false);
+                    projectile.sprite.FlipX = false;
                     x = -1;
                     break;
 
                 case Unit.MoveDir.right:
-                    projectile.sprite.FlipX = (true);
+                    projectile.sprite.FlipX = true;
                     x = +1;
                     break;
 

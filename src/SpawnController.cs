@@ -58,7 +58,7 @@ public class SpawnController : MonoBehaviour
         _unit.sprite.SetSprite("player");
 
         _unit.sprite.scale = new Vector3(1, 1, 1);
-        _unit.sprite.color = new Color32((byte)255, (byte)255, (byte)255, (byte)255);
+        _unit.sprite.color = new Color32(255, 255, 255, 255);
 
 
         _unit.SWF = PoolManager.Pools["Pool"].Spawn("player").GetComponent<GAF.Core.GAFMovieClip>();
@@ -66,8 +66,8 @@ public class SpawnController : MonoBehaviour
         _unit.SWF.transform.localPosition = Vector3.zero;
         _unit.SWF.transform.localScale = Vector3.one;
 
-        // A UnityEngine.Random draw is always made, even in seeded modes. Daily and odysee then
-        // override it from GC.seededRand, so only that seeded sequence decides their layout.
+        // Two UnityEngine.Random draws are always made, even in seeded modes. Daily and odysee then
+        // override the index from GC.seededRand, so only that seeded sequence decides their layout.
         int _spawnIndex = UnityEngine.Random.Range(0, candidateTiles.Count);
         Tile _playerSpawnTile = candidateTiles[UnityEngine.Random.Range(0, candidateTiles.Count)];
 
@@ -225,7 +225,7 @@ public class SpawnController : MonoBehaviour
         // Outside the special modes, types are given out in this list's order and wrap around.
         // With 12 enemies, the first two types each appear twice.
         List<Unit.UnitType> _enemyTypes = new List<Unit.UnitType>(){Unit.UnitType.enemyMelee, Unit.UnitType.enemyArcher, Unit.UnitType.enemyBomb, Unit.UnitType.enemyRam, Unit.UnitType.enemyHook, Unit.UnitType.enemyWaller, Unit.UnitType.enemyFlying, Unit.UnitType.enemyBlocker, Unit.UnitType.enemyObstructor, Unit.UnitType.enemyLeaper};
-        int i_type = 0;
+        int _typeIndex = 0;
 
         // The tutorial sets the enemy count to 0, so its fixed type and tile lists are only used
         // if something raises the count. Those two lists line up index by index.
@@ -255,12 +255,12 @@ public class SpawnController : MonoBehaviour
 
             if(candidateTiles.Count > 0){
                 Unit _unit = PoolManager.Pools["Pool"].Spawn("Unit").GetComponent<Unit>();
-                _unit.unitType = _enemyTypes[i_type];
+                _unit.unitType = _enemyTypes[_typeIndex];
 
-                i_type ++;
+                _typeIndex ++;
 
-                if(i_type > _enemyTypes.Count - 1){
-                    i_type = 0;
+                if(_typeIndex > _enemyTypes.Count - 1){
+                    _typeIndex = 0;
                 }
 
                 // In daily mode every enemy becomes a mimic, overriding the cycled type.
@@ -287,7 +287,7 @@ public class SpawnController : MonoBehaviour
                 _unit.sprite.SetSprite(_unit.unitType.ToString());
 
                 _unit.sprite.scale = new Vector3(1, 1, 1);
-                _unit.sprite.color = new Color32((byte)255, (byte)255, (byte)255, (byte)255);
+                _unit.sprite.color = new Color32(255, 255, 255, 255);
 
                 _unit.transform.localScale = Vector3.one;
 
@@ -351,11 +351,11 @@ public class SpawnController : MonoBehaviour
                     _unit.unitType = Unit.UnitType.enemyMimic;
                     // Mimics draw one or two abilities, because Next(1, 3) returns 1 or 2.
                     _unit.abilityTypes.Clear();
-                    int _abilities = GC.seededRand.Next(1, 3);
+                    int _abilityCount = GC.seededRand.Next(1, 3);
 
                     // With a single ability the mimic takes on that plain enemy type and its
                     // animation. The mimic animation below then never applies to it.
-                    if(_abilities == 1){
+                    if(_abilityCount == 1){
                         List<Unit.AbilityType> _abilitiesLeft = new List<Unit.AbilityType>(){Unit.AbilityType.meele, Unit.AbilityType.ranged, 
                             Unit.AbilityType.push, Unit.AbilityType.hook, Unit.AbilityType.bomb, Unit.AbilityType.teleport};
                         int _randAbility = GC.seededRand.Next(0, _abilitiesLeft.Count);
@@ -409,7 +409,7 @@ public class SpawnController : MonoBehaviour
                         List<Unit.AbilityType> _abilitiesLeft = new List<Unit.AbilityType>(){Unit.AbilityType.meele, Unit.AbilityType.ranged, 
                             Unit.AbilityType.push, Unit.AbilityType.hook, Unit.AbilityType.bomb, Unit.AbilityType.teleport, Unit.AbilityType.shield};
 
-                        for(int j = 0; j < _abilities; j ++){
+                        for(int j = 0; j < _abilityCount; j ++){
                             int _randAbility = GC.seededRand.Next(0, _abilitiesLeft.Count);
 
                             switch(_abilitiesLeft[_randAbility]){
