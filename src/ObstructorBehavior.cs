@@ -271,46 +271,46 @@ public class ObstructorBehavior : MonoBehaviour {
 
 		yield return new WaitForSeconds(0.5f); // Delay leap
 
-		var leapP = PoolManager.Pools["Pool"].Spawn("leapParticle").GetComponent<SortingLayerExposed>();
-		leapP.transform.parent = gc.tileAnchor.transform;
-		leapP.transform.localPosition = gc.grid[unit.x + x, unit.y + y].transform.localPosition;
-		leapP.order = gc.layerManager.GetNextHighestSortingLayer() + 25;
-		leapP.UpdateOrder();
+		var leapParticle = PoolManager.Pools["Pool"].Spawn("leapParticle").GetComponent<SortingLayerExposed>();
+		leapParticle.transform.parent = gc.tileAnchor.transform;
+		leapParticle.transform.localPosition = gc.grid[unit.x + x, unit.y + y].transform.localPosition;
+		leapParticle.order = gc.layerManager.GetNextHighestSortingLayer() + 25;
+		leapParticle.UpdateOrder();
 		AudioController.Play("jumpImpact");
 
 		// The barrel is a full unit taken from the pool and registered both in its grid tile and
 		// in gc.units, so it occupies the tile like any other unit.
-		var barellUnit = PoolManager.Pools["Pool"].Spawn("Unit").GetComponent<Unit>();
-		barellUnit.transform.parent = gc.unitAnchor;
-		barellUnit.transform.localPosition = new Vector3(gc.gridXPos[unit.x + x], gc.gridYPos[unit.y + y] + gc.unitTileOffset, 0);
-		barellUnit.sprite.SetSprite("barell");
-		barellUnit.sprite.color = new Color(1f, 1f, 1f, 1f);
-		barellUnit.sprite.scale = new Vector3(1f, 1f, 1f);
+		var barrelUnit = PoolManager.Pools["Pool"].Spawn("Unit").GetComponent<Unit>();
+		barrelUnit.transform.parent = gc.unitAnchor;
+		barrelUnit.transform.localPosition = new Vector3(gc.gridXPos[unit.x + x], gc.gridYPos[unit.y + y] + gc.unitTileOffset, 0);
+		barrelUnit.sprite.SetSprite("barell");
+		barrelUnit.sprite.color = new Color(1f, 1f, 1f, 1f);
+		barrelUnit.sprite.scale = new Vector3(1f, 1f, 1f);
 		// Drawn two orders above its tile.
-		barellUnit.sprite.SortingOrder = gc.grid[unit.x + x, unit.y + y].sprite.SortingOrder + 2;
-		gc.grid[unit.x + x, unit.y + y].unit = barellUnit;
-		barellUnit.ID = gc.GetID();
-		barellUnit.x = unit.x + x;
-		barellUnit.y = unit.y + y;
-		barellUnit.canBeStunned = false;
+		barrelUnit.sprite.SortingOrder = gc.grid[unit.x + x, unit.y + y].sprite.SortingOrder + 2;
+		gc.grid[unit.x + x, unit.y + y].unit = barrelUnit;
+		barrelUnit.ID = gc.GetID();
+		barrelUnit.x = unit.x + x;
+		barrelUnit.y = unit.y + y;
+		barrelUnit.canBeStunned = false;
 		// Setting isObstacle makes the barrel block the CheckIfCanSeePlayer scans.
-		barellUnit.isObstacle = true;
-		barellUnit.name = "Barell / " + barellUnit.ID;
+		barrelUnit.isObstacle = true;
+		barrelUnit.name = "Barell / " + barrelUnit.ID;
 		// Dropping the barrel on a rune tile switches the rune.
-		if (gc.grid[barellUnit.x, barellUnit.y].hasRune) {
-			StartCoroutine(gc.grid[barellUnit.x, barellUnit.y].GetComponent<RuneTile>().CoSwitch());
+		if (gc.grid[barrelUnit.x, barrelUnit.y].hasRune) {
+			StartCoroutine(gc.grid[barrelUnit.x, barrelUnit.y].GetComponent<RuneTile>().CoSwitch());
 		}
 
-		barellUnit.moveUnit = barellUnit.gameObject.AddComponent<MoveUnit>();
-		barellUnit.moveUnit.unit = barellUnit;
-		barellUnit.stunUnit = barellUnit.gameObject.AddComponent<StunUnit>();
-		barellUnit.pushUnit = barellUnit.gameObject.AddComponent<PushUnit>();
-		barellUnit.hookUnit = barellUnit.gameObject.AddComponent<HookUnit>();
-		barellUnit.hookUnit.unit = barellUnit;
-		barellUnit.unitType = Unit.UnitType.barell;
-		gc.units.Add(barellUnit);
+		barrelUnit.moveUnit = barrelUnit.gameObject.AddComponent<MoveUnit>();
+		barrelUnit.moveUnit.unit = barrelUnit;
+		barrelUnit.stunUnit = barrelUnit.gameObject.AddComponent<StunUnit>();
+		barrelUnit.pushUnit = barrelUnit.gameObject.AddComponent<PushUnit>();
+		barrelUnit.hookUnit = barrelUnit.gameObject.AddComponent<HookUnit>();
+		barrelUnit.hookUnit.unit = barrelUnit;
+		barrelUnit.unitType = Unit.UnitType.barell;
+		gc.units.Add(barrelUnit);
 		// Both flags are cleared only after the barrel is fully set up.
-		barellUnit.isBusy = false;
+		barrelUnit.isBusy = false;
 		unit.isBusy = false;
 	}
 

@@ -37,10 +37,9 @@ public class Player : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The `unit` parameter is the attacker and hides the field of the same name. The death type is
-	/// taken from the attacker.
+	/// `attacker` is the unit that dealt the damage. The death type is taken from the attacker.
 	/// </summary>
-	public void RemoveHealth (int amount, Unit unit) {
+	public void RemoveHealth (int amount, Unit attacker) {
 		SortingLayerExposed bloodParticle = PoolManager.Pools["Pool"].Spawn("bloodParticle").GetComponent<SortingLayerExposed>();
 		bloodParticle.transform.parent = GC.unitAnchor.transform;
 		bloodParticle.transform.localPosition = GC.player.transform.localPosition;
@@ -63,20 +62,20 @@ public class Player : MonoBehaviour {
 			// Lava is the fallback. Later checks override earlier ones, so a mimic with both
 			// abilities ends up as ranged.
 			Unit.DeathType deathType = Unit.DeathType.lava;
-			if (unit.unitType == Unit.UnitType.enemyMelee || 
-				unit.unitType == Unit.UnitType.enemyLeaper ||
-				unit.unitType == Unit.UnitType.enemyBlocker ||
-				(unit.unitType == Unit.UnitType.enemyMimic && unit.abilityTypes.Contains(Unit.AbilityType.meele))) { 
+			if (attacker.unitType == Unit.UnitType.enemyMelee || 
+				attacker.unitType == Unit.UnitType.enemyLeaper ||
+				attacker.unitType == Unit.UnitType.enemyBlocker ||
+				(attacker.unitType == Unit.UnitType.enemyMimic && attacker.abilityTypes.Contains(Unit.AbilityType.meele))) { 
 					deathType = Unit.DeathType.melee;
 			}
-			if (unit.unitType == Unit.UnitType.enemyArcher || 
-				(unit.unitType == Unit.UnitType.enemyMimic && unit.abilityTypes.Contains(Unit.AbilityType.ranged))) { 
+			if (attacker.unitType == Unit.UnitType.enemyArcher || 
+				(attacker.unitType == Unit.UnitType.enemyMimic && attacker.abilityTypes.Contains(Unit.AbilityType.ranged))) { 
 					deathType = Unit.DeathType.ranged;
 			}
-			if (unit.unitType == Unit.UnitType.bomb) { 
+			if (attacker.unitType == Unit.UnitType.bomb) { 
 					deathType = Unit.DeathType.bomb;
 			}
-			if (unit.unitType == Unit.UnitType.player) { 
+			if (attacker.unitType == Unit.UnitType.player) { 
 					deathType = Unit.DeathType.melee;
 			}											
 			// The kill always targets GC.player, not the object this component sits on.
@@ -123,17 +122,17 @@ public class Player : MonoBehaviour {
 			break;
 		}
 		// On an occupied tile the target is stunned first. The push check then reports through
-		// unit.canBePushed and clears waitingFoResponse, which the loop below waits on.
+		// unit.canBePushed and clears waitingForResponse, which the loop below waits on.
 		if (GC.grid[shieldX, shieldY].unit != null) {
 			Unit unitToCheck = GC.grid[shieldX, shieldY].unit;
-			unit.waitingFoResponse = true;
+			unit.waitingForResponse = true;
 			unit.canBePushed = false;
 			if (!unitToCheck.isStunned) {
 				StartCoroutine(unitToCheck.stunUnit.CoToggleStun(unitToCheck, true));
 			}
 			if (!unitToCheck.isDead) {
 				StartCoroutine(unitToCheck.pushUnit.CoCheckIfUnitIsPushable(dir, unitToCheck, unit, unit));
-				while (unit.waitingFoResponse) {
+				while (unit.waitingForResponse) {
 					yield return null;
 				}
 			}
@@ -155,7 +154,7 @@ public class Player : MonoBehaviour {
 				shield.unitType = Unit.UnitType.shield;
 				shield.sprite.SetSprite("shield");
 				shield.isFlying = false;
-				shield.sprite.SortingOrder = (GC.grid[shieldX, shieldY].sprite.SortingOrder + 2);
+				shield.sprite.SortingOrder = GC.grid[shieldX, shieldY].sprite.SortingOrder + 2;
 				shield.name = "shield / " + shield.ID;
 				GC.player.hasShield = false;
 				GC.activeAction = GameController.ActiveAction.idle;
@@ -195,7 +194,7 @@ public class Player : MonoBehaviour {
 			shield.y = shieldY;
 			shield.unitType = Unit.UnitType.shield;
 			shield.isFlying = true;
-			shield.sprite.SortingOrder = (GC.grid[shieldX, shieldY].sprite.SortingOrder + 2);
+			shield.sprite.SortingOrder = GC.grid[shieldX, shieldY].sprite.SortingOrder + 2;
 			shield.name = "shield / " + shield.ID;
 			GC.player.hasShield = false;
 			GC.activeAction = GameController.ActiveAction.idle;
@@ -237,7 +236,7 @@ public class Player : MonoBehaviour {
 		yield return new WaitForSeconds (.2f);
 		// The sorting layer is switched to the target before the snap, so the player draws
 		// correctly at the new row.
-		unit.MoveTolayer (tileToLeapOn.x, tileToLeapOn.y);
+		unit.MoveToLayer (tileToLeapOn.x, tileToLeapOn.y);
 		// The +100 keeps the player in the air above the target, so the drop tween of -100 ends
 		// exactly on the tile.
 		this.transform.localPosition = new Vector3(
@@ -323,11 +322,11 @@ public class Player : MonoBehaviour {
 						1.5f
 					).SetEase(Ease.OutElastic);
 					if (GC.grid[unit.x + xOffset, unit.y + yOffset].type == Tile.Type.normal) {
-						SortingLayerExposed sleam = PoolManager.Pools["Pool"].Spawn("leapParticle").gameObject.GetComponent<SortingLayerExposed>();
-						sleam.transform.parent = GC.tileAnchor.transform;
-						sleam.transform.localPosition = GC.grid[unit.x + xOffset, unit.y + yOffset].transform.localPosition;
-						sleam.order = GC.layerManager.GetNextHighestSortingLayer() + 25;
-						sleam.UpdateOrder();
+						SortingLayerExposed leapParticle = PoolManager.Pools["Pool"].Spawn("leapParticle").gameObject.GetComponent<SortingLayerExposed>();
+						leapParticle.transform.parent = GC.tileAnchor.transform;
+						leapParticle.transform.localPosition = GC.grid[unit.x + xOffset, unit.y + yOffset].transform.localPosition;
+						leapParticle.order = GC.layerManager.GetNextHighestSortingLayer() + 25;
+						leapParticle.UpdateOrder();
 					}
 				}
 				if (GC.grid[unit.x + xOffset, unit.y + yOffset].unit != null && GC.canLeapStun) {
@@ -371,11 +370,11 @@ public class Player : MonoBehaviour {
 		} else {
 			GC.canLeapStun = true;
 			GC.uiController.UpdateButtonUI();
-			SortingLayerExposed sleam = PoolManager.Pools["Pool"].Spawn("leapParticle").gameObject.GetComponent<SortingLayerExposed>();
-			sleam.transform.parent = GC.tileAnchor.transform;
-			sleam.transform.position = GC.player.transform.position;
-			sleam.order = GC.layerManager.GetNextHighestSortingLayer() + 25;
-			sleam.UpdateOrder();
+			SortingLayerExposed leapParticle = PoolManager.Pools["Pool"].Spawn("leapParticle").gameObject.GetComponent<SortingLayerExposed>();
+			leapParticle.transform.parent = GC.tileAnchor.transform;
+			leapParticle.transform.position = GC.player.transform.position;
+			leapParticle.order = GC.layerManager.GetNextHighestSortingLayer() + 25;
+			leapParticle.UpdateOrder();
 		}
 
 		// Units never marked busy pass on the first check. Chain meter gains only if at least one
@@ -384,8 +383,8 @@ public class Player : MonoBehaviour {
 			bool allUnitsAreDone = false;
 			while (!allUnitsAreDone) {
 				allUnitsAreDone = true;
-				foreach (Unit unit in affectedUnits) {
-					if (unit.isBusy) {
+				foreach (Unit affectedUnit in affectedUnits) {
+					if (affectedUnit.isBusy) {
 						allUnitsAreDone = false;
 					}
 				}

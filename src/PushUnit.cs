@@ -82,10 +82,10 @@ public class PushUnit : MonoBehaviour
         }
 
         GC.Shake(10, 0.2f);
-        // Both flags are the chain check's answer: waitingFoResponse is cleared once it decides,
+        // Both flags are the chain check's answer: waitingForResponse is cleared once it decides,
         // and canBePushed holds the verdict. Defaulting canBePushed to false means a dead target,
         // which skips the check, is handled as blocked.
-        pushingUnit.waitingFoResponse = true;
+        pushingUnit.waitingForResponse = true;
         pushingUnit.canBePushed = false;
 
         if (!unitToPush.isDead)
@@ -94,7 +94,7 @@ public class PushUnit : MonoBehaviour
             // StartCoroutine runs the check up to its first yield, and the check and every nested
             // check it starts write their answer before yielding. So this loop normally exits
             // without waiting a frame.
-            while (pushingUnit.waitingFoResponse == true)
+            while (pushingUnit.waitingForResponse == true)
             {
                 yield return null;
             }
@@ -346,7 +346,7 @@ public class PushUnit : MonoBehaviour
     /// <summary>
     /// Walks the line in pushDir one unit at a time, each unit starting the check on the next,
     /// until a verdict is reached. It writes the verdict to unitWhoAsked: canBePushed, the end unit
-    /// in lastUnitInPushChain, and a cleared waitingFoResponse. pushingUnit is the unit directly
+    /// in lastUnitInPushChain, and a cleared waitingForResponse. pushingUnit is the unit directly
     /// behind unitWhoShouldBePushed.
     /// </summary>
     public IEnumerator CoCheckIfUnitIsPushable(Unit.MoveDir pushDir, Unit unitWhoShouldBePushed, Unit pushingUnit, Unit unitWhoAsked)
@@ -369,7 +369,7 @@ public class PushUnit : MonoBehaviour
                     canBePushed = false;
                     unitWhoAsked.pushUnit.lastUnitInPushChain = unitWhoShouldBePushed;
                     unitWhoAsked.canBePushed = false;
-                    unitWhoAsked.waitingFoResponse = false;
+                    unitWhoAsked.waitingForResponse = false;
                 }
                 break;
 
@@ -384,7 +384,7 @@ public class PushUnit : MonoBehaviour
                     canBePushed = false;
                     unitWhoAsked.pushUnit.lastUnitInPushChain = unitWhoShouldBePushed;
                     unitWhoAsked.canBePushed = false;
-                    unitWhoAsked.waitingFoResponse = false;
+                    unitWhoAsked.waitingForResponse = false;
                 }
                 break;
 
@@ -399,7 +399,7 @@ public class PushUnit : MonoBehaviour
                     canBePushed = false;
                     unitWhoAsked.pushUnit.lastUnitInPushChain = unitWhoShouldBePushed;
                     unitWhoAsked.canBePushed = false;
-                    unitWhoAsked.waitingFoResponse = false;
+                    unitWhoAsked.waitingForResponse = false;
                 }
                 break;
 
@@ -414,7 +414,7 @@ public class PushUnit : MonoBehaviour
                     canBePushed = false;
                     unitWhoAsked.pushUnit.lastUnitInPushChain = unitWhoShouldBePushed;
                     unitWhoAsked.canBePushed = false;
-                    unitWhoAsked.waitingFoResponse = false;
+                    unitWhoAsked.waitingForResponse = false;
                 }
                 break;
 
@@ -427,7 +427,7 @@ public class PushUnit : MonoBehaviour
             unitWhoAsked.pushUnit.lastUnitBeforeBlocker = pushingUnit;
             unitWhoAsked.pushUnit.lastUnitInPushChain = unitWhoShouldBePushed;
             unitWhoAsked.canBePushed = false;
-            unitWhoAsked.waitingFoResponse = false;
+            unitWhoAsked.waitingForResponse = false;
         }
 
         if(canBePushed == true)
@@ -439,7 +439,7 @@ public class PushUnit : MonoBehaviour
                 if(unit.unitType == Unit.UnitType.shield && GC.grid[xToCheck, yToCheck].unit == GC.player)
                 {
                     unitWhoAsked.canBePushed = true;
-                    unitWhoAsked.waitingFoResponse = false;
+                    unitWhoAsked.waitingForResponse = false;
                 }
                 else
                 {
@@ -512,19 +512,19 @@ public class PushUnit : MonoBehaviour
 
                         }
 
-                        unitWhoAsked.waitingFoResponse = false;
+                        unitWhoAsked.waitingForResponse = false;
                     }
                     else
                     {
                         unitWhoAsked.pushUnit.lastUnitInPushChain = unitWhoShouldBePushed;
                         unitWhoAsked.canBePushed = false;
-                        unitWhoAsked.waitingFoResponse = false;
+                        unitWhoAsked.waitingForResponse = false;
                     }
                 }
                 else
                 {
                     unitWhoAsked.canBePushed = true;
-                    unitWhoAsked.waitingFoResponse = false;
+                    unitWhoAsked.waitingForResponse = false;
                 }
 
 

@@ -317,11 +317,11 @@ public class RamBehavior : MonoBehaviour {
 
 				yield return new WaitForSeconds (0.2f);
 
-				SortingLayerExposed leapP = PoolManager.Pools ["Pool"].Spawn ("leapParticle").GetComponent<SortingLayerExposed>();
-				leapP.transform.parent = gc.tileAnchor.transform;
-				leapP.transform.localPosition = gc.grid [unit.x, unit.y].transform.localPosition;
-				leapP.order = gc.layerManager.GetNextHighestSortingLayer () + 25;
-				leapP.UpdateOrder (0);
+				SortingLayerExposed leapParticle = PoolManager.Pools ["Pool"].Spawn ("leapParticle").GetComponent<SortingLayerExposed>();
+				leapParticle.transform.parent = gc.tileAnchor.transform;
+				leapParticle.transform.localPosition = gc.grid [unit.x, unit.y].transform.localPosition;
+				leapParticle.order = gc.layerManager.GetNextHighestSortingLayer () + 25;
+				leapParticle.UpdateOrder (0);
 
 				AudioController.Play ("jumpImpact");
 

@@ -305,30 +305,30 @@ public class TeleportBehavior : MonoBehaviour {
 
 		// The target's old coordinates are saved before they are overwritten, so that the enemy
 		// can take them.
-		int playerX = target.x;
-		int playerY = target.y;
+		int targetX = target.x;
+		int targetY = target.y;
 
 		target.x = unit.x;
 		target.y = unit.y;
 
-		unit.x = playerX;
-		unit.y = playerY;
+		unit.x = targetX;
+		unit.y = targetY;
 
 		target.sprite.SortingOrder = gc.grid [target.x, target.y].sprite.SortingOrder + 2;
 		unit.sprite.SortingOrder = gc.grid [unit.x, unit.y].sprite.SortingOrder + 2;
 
 
-		SortingLayerExposed teleP = PoolManager.Pools ["Pool"].Spawn ("teleportParticle").GetComponent<SortingLayerExposed>();
-		teleP.transform.parent = gc.unitAnchor.transform;
-		teleP.transform.position = target.transform.position;
-		teleP.order = gc.grid [target.x, target.y].sprite.SortingOrder + 10;
-		teleP.UpdateOrder (0);
+		SortingLayerExposed teleportParticle = PoolManager.Pools ["Pool"].Spawn ("teleportParticle").GetComponent<SortingLayerExposed>();
+		teleportParticle.transform.parent = gc.unitAnchor.transform;
+		teleportParticle.transform.position = target.transform.position;
+		teleportParticle.order = gc.grid [target.x, target.y].sprite.SortingOrder + 10;
+		teleportParticle.UpdateOrder (0);
 
-		teleP = PoolManager.Pools ["Pool"].Spawn ("teleportParticle").GetComponent<SortingLayerExposed>();
-		teleP.transform.parent = gc.unitAnchor.transform;
-		teleP.transform.position = gameObject.transform.position;
-		teleP.order = gc.grid [unit.x, unit.y].sprite.SortingOrder + 10;
-		teleP.UpdateOrder (0);
+		teleportParticle = PoolManager.Pools ["Pool"].Spawn ("teleportParticle").GetComponent<SortingLayerExposed>();
+		teleportParticle.transform.parent = gc.unitAnchor.transform;
+		teleportParticle.transform.position = gameObject.transform.position;
+		teleportParticle.order = gc.grid [unit.x, unit.y].sprite.SortingOrder + 10;
+		teleportParticle.UpdateOrder (0);
 
 
 

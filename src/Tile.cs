@@ -230,13 +230,13 @@ public class Tile : MonoBehaviour
     /// enemySelectionType and leave currentSelectionType unchanged. An enemy call with empty or
     /// shield sets isHighlighted but shows no sprite.
     /// </summary>
-    public void ToggleSelectionSprite(bool active, bool isEnemey,
+    public void ToggleSelectionSprite(bool active, bool isEnemy,
         SelectionType enemySelectionType = SelectionType.empty)
     {
         if (active)
         {
             isHighlighted = true;
-            if (isEnemey)
+            if (isEnemy)
             {
                 switch (enemySelectionType)
                 {
@@ -315,7 +315,7 @@ public class Tile : MonoBehaviour
             currentSelectionType = Tile.SelectionType.empty;
             selectionSprite.gameObject.SetActive(false);
 
-            // Turning the selection off always resets currentSelectionType to empty.
+            // Hiding the marker also turns off the collider that a leap marker turned on.
             if (boxCollider.enabled)
             {
                 boxCollider.enabled = false;

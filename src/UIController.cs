@@ -108,9 +108,9 @@ public class UIController : MonoBehaviour {
         if (GC.canTap && !GC.isPause) {
             PauseMenuController pauseMenuController = PoolManager.Pools["Pool"].Spawn("PauseMenu").GetComponent<PauseMenuController>();
             pauseMenuController.transform.parent = GC.gameAnchor;
-            // The menu is spawned from the shared pool under the game anchor at y 1600, which is
-            // presumably off screen. Display() is expected to bring it into view. The name is
-            // reset because pooled instances may carry a suffixed name.
+            // The menu is spawned from the shared pool under the game anchor at y 1600, off
+            // screen, and Display() slides it into view. The name is reset because pooled instances
+            // may carry a suffixed name.
             pauseMenuController.transform.localPosition = new Vector3(0, 1600, -3);
             pauseMenuController.name = "PauseMenu";
             pauseMenuController.Display();

@@ -87,7 +87,7 @@ public class Unit : MonoBehaviour {
 	public bool canCrackAfterLeap;
 	public bool canThink;
 	public bool canAct;
-	public bool waitingFoResponse;
+	public bool waitingForResponse;
 	public bool canBePushed;
 
 	public string turnDir = "right";
@@ -122,7 +122,7 @@ public class Unit : MonoBehaviour {
 		canCrackAfterLeap = false;
 		canThink = false;
 		canAct = false;
-		waitingFoResponse = false;
+		waitingForResponse = false;
 		canBePushed = false;
 
 		turnDir = "right";
@@ -168,7 +168,7 @@ public class Unit : MonoBehaviour {
 	}
 
 	// Draws the unit at the row of tile (x, y): two orders above that tile, as CoMoveTo does.
-	public void MoveTolayer (int x, int y) {
+	public void MoveToLayer (int x, int y) {
 		int order = GameController.Instance.grid[x, y].sprite.SortingOrder + 2;
 		sprite.SortingOrder = order;
 		if (SWF) {
