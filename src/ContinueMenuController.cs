@@ -37,10 +37,10 @@ public class ContinueMenuController : MonoBehaviour {
 			transform.DOLocalMove(new Vector3(0,0,0), 0.3f, false).SetEase(Ease.InQuad);
 			// The wait lets the slide-in finish before the particles appear at sorting order 101.
 			yield return new WaitForSeconds(0.3f);
-			SortingLayerExposed mP = Instantiate(MenuParticlePrefab).GetComponent<SortingLayerExposed>();
-			mP.transform.parent = transform;
-			mP.transform.localPosition = Vector3.zero;
-			mP.UpdateOrder(101);
+			SortingLayerExposed menuParticle = Instantiate(MenuParticlePrefab).GetComponent<SortingLayerExposed>();
+			menuParticle.transform.parent = transform;
+			menuParticle.transform.localPosition = Vector3.zero;
+			menuParticle.UpdateOrder(101);
 		}else{
 			transform.DOLocalMove(new Vector3(0,2000,0), 0.4f, false).SetEase(Ease.OutBack);
 			// Waits 0.5 seconds so the 0.4-second slide-out ends before the scene changes.

@@ -78,11 +78,11 @@ public class OdyseeMenuController : MonoBehaviour {
 
             GameController.Instance.Shake(12, 0.2f);
 
-            SortingLayerExposed mP = PoolManager.Pools["Pool"].Spawn("MenuParticles").GetComponent<SortingLayerExposed>();
-            mP.transform.parent = transform;
-            mP.transform.localPosition = Vector3.zero;
+            SortingLayerExposed menuParticle = PoolManager.Pools["Pool"].Spawn("MenuParticles").GetComponent<SortingLayerExposed>();
+            menuParticle.transform.parent = transform;
+            menuParticle.transform.localPosition = Vector3.zero;
             // The particles are placed 10 above the background so they draw over the panel.
-            mP.UpdateOrder(bg.SortingOrder + 10);
+            menuParticle.UpdateOrder(bg.SortingOrder + 10);
 
             HOTween.To(overlay, 1.0f, "color", new Color(overlay.color.r, overlay.color.g, overlay.color.b, 0.5f), false, Holoville.HOTween.EaseType.EaseOutSine, 0f);
         

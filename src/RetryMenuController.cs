@@ -74,10 +74,10 @@ public class RetryMenuController : MonoBehaviour
             GameController.Instance.Shake(12f, 0.2f);
             // Particles are taken from the pool and parented to the menu, so the Destroy on close
             // also removes them rather than returning them to the pool.
-            SortingLayerExposed mP = PoolManager.Pools["Pool"].Spawn("MenuParticles").GetComponent<SortingLayerExposed>();
-            mP.transform.parent = transform;
-            mP.transform.localPosition = Vector3.zero;
-            mP.UpdateOrder(bg.SortingOrder + 10);
+            SortingLayerExposed menuParticle = PoolManager.Pools["Pool"].Spawn("MenuParticles").GetComponent<SortingLayerExposed>();
+            menuParticle.transform.parent = transform;
+            menuParticle.transform.localPosition = Vector3.zero;
+            menuParticle.UpdateOrder(bg.SortingOrder + 10);
             HOTween.To(overlay, 1f, "color", new Color(overlay.color.r, overlay.color.g, overlay.color.b, 0.5f), false, EaseType.EaseOutSine, 0f);
         }
         else

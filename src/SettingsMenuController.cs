@@ -168,11 +168,10 @@ public class SettingsMenuController : MonoBehaviour
 
             yield return new WaitForSeconds(0.3f);
 
-            SortingLayerExposed mP;
-            mP = Instantiate(MenuParticlePrefab).GetComponent<SortingLayerExposed>();
-            mP.transform.parent = transform;
-            mP.transform.localPosition = Vector3.zero;
-            mP.UpdateOrder(101);
+            SortingLayerExposed menuParticle = Instantiate(MenuParticlePrefab).GetComponent<SortingLayerExposed>();
+            menuParticle.transform.parent = transform;
+            menuParticle.transform.localPosition = Vector3.zero;
+            menuParticle.UpdateOrder(101);
         }
         else
         {

@@ -101,10 +101,10 @@ public class UsernameMenuController : MonoBehaviour
 
             yield return new WaitForSeconds(0.3f);
 
-            SortingLayerExposed mP = Instantiate(MenuParticlePrefab).GetComponent<SortingLayerExposed>();
-            mP.transform.parent = this.transform;
-            mP.transform.localPosition = Vector3.zero;
-            mP.UpdateOrder(101);
+            SortingLayerExposed menuParticle = Instantiate(MenuParticlePrefab).GetComponent<SortingLayerExposed>();
+            menuParticle.transform.parent = this.transform;
+            menuParticle.transform.localPosition = Vector3.zero;
+            menuParticle.UpdateOrder(101);
         }
         else
         {
