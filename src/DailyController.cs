@@ -51,13 +51,13 @@ public class DailyController : MonoBehaviour
 
     IEnumerator CoGetServerTime()
     {
-        bool InternetConnectivity = false;
+        bool hasInternet = false;
 
         // NotReachable only says there is no network route, so a real request is still made before
         // trusting the connection.
         if(Application.internetReachability == NetworkReachability.NotReachable)
         {
-            InternetConnectivity = false;
+            hasInternet = false;
         }
         else
         {
@@ -69,33 +69,33 @@ public class DailyController : MonoBehaviour
             {
                 if (!string.IsNullOrEmpty(www.error))
                 {
-                    InternetConnectivity = false;
+                    hasInternet = false;
                 }
                 else
                 {
-                    InternetConnectivity = true;
+                    hasInternet = true;
                 }
             }
             catch
             {
-                InternetConnectivity = false;
+                hasInternet = false;
             }
         }
         
 
         // The server clock decides the day, so changing the device clock cannot unlock another
         // run.
-        if(InternetConnectivity)
+        if(hasInternet)
         {
             string url = "http://melnorix.com/time.php";
 
-            WWW servertime = new WWW(url);
-            yield return servertime;
+            WWW timeRequest = new WWW(url);
+            yield return timeRequest;
 
             // The server text must be 14 digits, day-month-year-hour-minute-second, around which
             // whitespace is ignored; anything else is shown as the server error.
             System.DateTime serverTime;
-            if (servertime.error == null && !string.IsNullOrEmpty(servertime.text) && System.DateTime.TryParseExact(servertime.text.Trim(), "ddMMyyyyHHmmss", null, System.Globalization.DateTimeStyles.None, out serverTime))
+            if (timeRequest.error == null && !string.IsNullOrEmpty(timeRequest.text) && System.DateTime.TryParseExact(timeRequest.text.Trim(), "ddMMyyyyHHmmss", null, System.Globalization.DateTimeStyles.None, out serverTime))
             {
                 System.DateTime localTime = serverTime.ToLocalTime();
 

@@ -38,12 +38,11 @@ public class DailyResultMenuController : MonoBehaviour
 
         // Countdown to 23:59:59 on the same local day; for 22:15:30 it shows "1h 44m 29s". The
         // last second before midnight is not counted.
-        TimeSpan date = new TimeSpan();
         DateTime endOfDay = new DateTime(time.Year, time.Month, time.Day, 23, 59, 59);
 
-        date = endOfDay - time;
+        TimeSpan timeLeft = endOfDay - time;
 
-        desc += date.Hours + "h " + date.Minutes + "m " + date.Seconds + "s";
+        desc += timeLeft.Hours + "h " + timeLeft.Minutes + "m " + timeLeft.Seconds + "s";
 
         descText.SetText(desc);
 
@@ -54,10 +53,9 @@ public class DailyResultMenuController : MonoBehaviour
     {
         errorText.SetText(LanguageManager.GetText("error.loading"));
 
-        DateTime fixedDailyTime = new DateTime();
         // Scores are requested for the stored day, which the caller has just confirmed matches
         // today.
-        fixedDailyTime = Convert.ToDateTime(ObscuredPrefs.GetString("fixedDailyTime"));
+        DateTime fixedDailyTime = Convert.ToDateTime(ObscuredPrefs.GetString("fixedDailyTime"));
 
         string url = "http://www.melnorix.com/Hook/Daily/displayDailyScores.php?year=" + fixedDailyTime.Year + "&month=" + fixedDailyTime.Month + "&day=" + fixedDailyTime.Day;
         WWW www = new WWW(url);
@@ -140,10 +138,10 @@ public class DailyResultMenuController : MonoBehaviour
             // Particles and the score request wait until the slide-in tween has finished.
             yield return new WaitForSeconds(0.3f);
 
-            SortingLayerExposed mP = Instantiate(MenuParticlePrefab).GetComponent<SortingLayerExposed>();
-            mP.transform.parent = this.transform;
-            mP.transform.localPosition = Vector3.zero;
-            mP.UpdateOrder(101);
+            SortingLayerExposed menuParticle = Instantiate(MenuParticlePrefab).GetComponent<SortingLayerExposed>();
+            menuParticle.transform.parent = this.transform;
+            menuParticle.transform.localPosition = Vector3.zero;
+            menuParticle.UpdateOrder(101);
 
             StartCoroutine(CoDisplayDailyScores());
         }

@@ -20,16 +20,16 @@ public class Floater : MonoBehaviour {
 		transform.localPosition = new Vector3 (transform.localPosition.x, transform.localPosition.y + 100, transform.localPosition.z);
 		transform.localScale = Vector3.zero;
 
-		DG.Tweening.ShortcutExtensions.DOScale(transform, new Vector3(1.2f, 1.2f, 1.2f), 0.3f).SetEase (Ease.OutBack);
+		transform.DOScale(new Vector3(1.2f, 1.2f, 1.2f), 0.3f).SetEase (Ease.OutBack);
 
-		DG.Tweening.ShortcutExtensions.DOMoveY (transform, transform.position.y + 20, 0.3f).SetEase (Ease.InSine);
+		transform.DOMoveY(transform.position.y + 20, 0.3f).SetEase (Ease.InSine);
 
 		// The wait covers the 0.3s intro and then holds the text for 0.3s.
 		yield return new WaitForSeconds (0.6f);
 
-		DG.Tweening.ShortcutExtensions.DOMoveY (transform, transform.position.y + 100, 0.5f).SetEase (Ease.InSine);
+		transform.DOMoveY(transform.position.y + 100, 0.5f).SetEase (Ease.InSine);
 
-		DG.Tweening.ShortcutExtensions.DOScale(transform, new Vector3(1, 1, 1), 0.3f).SetEase (Ease.InSine);
+		transform.DOScale(new Vector3(1, 1, 1), 0.3f).SetEase (Ease.InSine);
 
 		HOTween.To (text, 0.3f, new TweenParms().Prop("color", new Color(text.color.r, text.color.g, text.color.b, 0)));
 

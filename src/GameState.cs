@@ -74,7 +74,7 @@ public class TileData {
 	public int bombThrownByY { get; set; }
 }
 
-public class PlayerData : object {
+public class PlayerData {
 	public PlayerData() {
 	}
 

@@ -104,16 +104,15 @@ public class LoginMenuController : MonoBehaviour
 		{
 			AudioController.Play("menuAppear");
 
-			// Unlike the other panels, this one adds no screen-ratio offset.
+			// Like the login request and username panels, this one adds no screen-ratio offset.
 			transform.DOLocalMove(new Vector3(0, -(UIUtility.GetScreenHeight() / 2), 0), 0.3f, false).SetEase(Ease.InQuad);
 
 			yield return new WaitForSeconds(0.3f);
 
-			SortingLayerExposed mP;
-			mP = Instantiate(MenuParticlePrefab).GetComponent<SortingLayerExposed>();
-			mP.transform.parent = transform;
-			mP.transform.localPosition = Vector3.zero;
-			mP.UpdateOrder(101);
+			SortingLayerExposed menuParticle = Instantiate(MenuParticlePrefab).GetComponent<SortingLayerExposed>();
+			menuParticle.transform.parent = transform;
+			menuParticle.transform.localPosition = Vector3.zero;
+			menuParticle.UpdateOrder(101);
 		}
 		else
 		{

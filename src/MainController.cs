@@ -79,10 +79,10 @@ public class MainController : MonoBehaviour
         if (!AudioController.IsPlaying("menuMusic"))
         {
 
-            AudioObject _am = AudioController.Play("menuMusic");
-            if (_am != null)
+            AudioObject menuMusic = AudioController.Play("menuMusic");
+            if (menuMusic != null)
             {
-                _am.FadeIn(1f);
+                menuMusic.FadeIn(1f);
             }
 
         }

@@ -91,9 +91,9 @@ public class PauseMenuController : MonoBehaviour
 	{
 		menu.SortingOrder = GameController.Instance.layerManager.GetNextHighestSortingLayer() + 25;
 		overlay.SortingOrder = menu.SortingOrder - 2;
-		foreach (tk2dTiledSprite tsp in holderChains)
+		foreach (tk2dTiledSprite chain in holderChains)
 		{
-			tsp.SortingOrder = menu.SortingOrder - 1;
+			chain.SortingOrder = menu.SortingOrder - 1;
 		}
 		quitButtonSprite.SortingOrder = menu.SortingOrder + 1;
 		quitButtonText.SortingOrder = menu.SortingOrder + 2;
@@ -124,14 +124,14 @@ public class PauseMenuController : MonoBehaviour
 			// Matches the 0.3 s slide, so the shake lands when the menu arrives.
 			yield return new WaitForSeconds (0.3f);
 			GameController.Instance.Shake(12f, 0.2f);
-			var mP = 
+			var menuParticle = 
 				PoolManager.Pools["Pool"].
 					Spawn("MenuParticles").GetComponent<SortingLayerExposed>();
 			
 			// Parented so the particles move with the menu.
-			mP.transform.parent = transform;
-			mP.transform.localPosition = Vector3.zero;
-			mP.UpdateOrder(menu.SortingOrder + 10);
+			menuParticle.transform.parent = transform;
+			menuParticle.transform.localPosition = Vector3.zero;
+			menuParticle.UpdateOrder(menu.SortingOrder + 10);
 
 			HOTween.To(overlay,1,"color",new Color(overlay.color.r, overlay.color.g, overlay.color.b, 0.5f));
 		}

@@ -113,12 +113,12 @@ public class PushBehavior : MonoBehaviour {
 					StartCoroutine(unit.animationController.CoChangeEnemyAnimation(AnimationController.EnemyAnimation.attack));
 				}
 
-				var leapP = PoolManager.Pools["Pool"].Spawn("leapParticle").GetComponent<SortingLayerExposed>();
-				leapP.transform.parent = gc.tileAnchor.transform;
+				var leapParticle = PoolManager.Pools["Pool"].Spawn("leapParticle").GetComponent<SortingLayerExposed>();
+				leapParticle.transform.parent = gc.tileAnchor.transform;
 				// The impact effect plays on the player's tile, not on the landing tile.
-				leapP.transform.localPosition = gc.grid[gc.player.x, gc.player.y].transform.localPosition;
-				leapP.order = gc.layerManager.GetNextHighestSortingLayer() + 25;
-				leapP.UpdateOrder();
+				leapParticle.transform.localPosition = gc.grid[gc.player.x, gc.player.y].transform.localPosition;
+				leapParticle.order = gc.layerManager.GetNextHighestSortingLayer() + 25;
+				leapParticle.UpdateOrder();
 				AudioController.Play("jumpImpact");
 
 				yield return new WaitForSeconds(0.1f); // Add small delay in the end of the leap

@@ -88,7 +88,7 @@ public class SplashController : MonoBehaviour {
 	}
 
 	IEnumerator CoDisplaySplashScreens () {
-		// The two logos are each faded in, held and faded out, about 2.9 seconds in total before
+		// The two logos are each faded in, held and faded out, about 2.6 seconds in total before
 		// the scene choice.
 		yield return new WaitForSeconds(0.2f);
 		

@@ -22,11 +22,11 @@ public class StunUnit : MonoBehaviour {
 				if (!unitToStun.isStunned) {
 					GameController.Instance.Shake (8f, .2f);
 					AudioController.Play("stunImpact");
-					SortingLayerExposed bloodParticle = PoolManager.Pools["Pool"].Spawn("stunParticle").GetComponent<SortingLayerExposed>();
-					bloodParticle.transform.parent = GameController.Instance.unitAnchor.transform;
-					bloodParticle.transform.localPosition = unitToStun.transform.localPosition;
-					bloodParticle.order = GameController.Instance.layerManager.GetNextHighestSortingLayer() + 25;
-					bloodParticle.UpdateOrder ();
+					SortingLayerExposed stunParticle = PoolManager.Pools["Pool"].Spawn("stunParticle").GetComponent<SortingLayerExposed>();
+					stunParticle.transform.parent = GameController.Instance.unitAnchor.transform;
+					stunParticle.transform.localPosition = unitToStun.transform.localPosition;
+					stunParticle.order = GameController.Instance.layerManager.GetNextHighestSortingLayer() + 25;
+					stunParticle.UpdateOrder ();
 					unitToStun.isStunned = true;
 					// canFly is kept separately, so the unit's flying state can be restored on
 					// recovery.

@@ -85,10 +85,8 @@ public class ThrowBombBehavior : MonoBehaviour {
 		if (player.y + 1 < gc.gridHeight && gc.grid [player.x, player.y + 1].type == Tile.Type.normal && gc.grid [player.x, player.y + 1].unit == null)
 			adjacentTiles.Add (gc.grid [player.x, player.y + 1]);
 
-		int rand = 0;
-
 		// The integer overload excludes the upper bound, so with 3 free tiles rand is 0, 1 or 2.
-		rand = Random.Range (0, adjacentTiles.Count);
+		int rand = Random.Range (0, adjacentTiles.Count);
 
 		StartCoroutine (CoThrowBombAtTile (adjacentTiles[rand]));
 	}
@@ -111,7 +109,7 @@ public class ThrowBombBehavior : MonoBehaviour {
 		Unit bombUnit = PoolManager.Pools ["Pool"].Spawn ("Unit").GetComponent<Unit>();
 
 		bombUnit.transform.parent = gc.unitAnchor;
-		// The bomb starts 100 units above its resting height. The two later tweens move it down
+		// The bomb starts 100 units above its resting height. The three later tweens move it down
 		// 100, up 20 and down 20, which lands it exactly on the tile.
 		bombUnit.transform.localPosition = new Vector3 (gc.gridXPos [tileToThrowAt.x] , gc.gridYPos [tileToThrowAt.y] + gc.unitTileOffset + 100, 0);
 

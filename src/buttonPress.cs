@@ -8,7 +8,7 @@ using DG.Tweening;
 public class buttonPress : MonoBehaviour {
 
 	bool mouseDown = false;
-	float orgY;
+	float originalY;
 	public bool spriteChange = false;
 	public bool buttonSound = true;
 	public bool showButtonParticles = true;
@@ -20,7 +20,7 @@ public class buttonPress : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		// This is the resting Y that the tween path returns to when the button is released.
-		orgY = transform.localPosition.y;
+		originalY = transform.localPosition.y;
 	}
 	
 	void OnMouseDown () {
@@ -74,7 +74,7 @@ public class buttonPress : MonoBehaviour {
 						child.transform.localPosition = new Vector3(child.transform.localPosition.x,child.transform.localPosition.y + 13, child.transform.localPosition.z); 
 					}
 				}else{
-					gameObject.transform.DOLocalMove( new Vector3(transform.localPosition.x,orgY,transform.localPosition.z), 0.3f, false).SetEase(Ease.OutBack);
+					gameObject.transform.DOLocalMove( new Vector3(transform.localPosition.x,originalY,transform.localPosition.z), 0.3f, false).SetEase(Ease.OutBack);
 					gameObject.transform.DOScale( new Vector3(1f,1f,1f), 0.3f).SetEase(Ease.OutSine);
 				}
 			}

@@ -17,7 +17,7 @@ public class cameraResize : MonoBehaviour {
 		
 		// For 1080x1920 the ratio is 1.78, so scale = 1920/2272 ≈ 0.845. For 1080x2340 the ratio
 		// is 2.17, so scale = 1080/1280 ≈ 0.84.
-		float ratio = (float)Screen.height / (float)Screen.width;
+		float ratio = (float)Screen.height / Screen.width;
 		float minHeight = 2272;
 		
 		if(ratio <= 1.5f){
