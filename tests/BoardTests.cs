@@ -71,7 +71,7 @@ public class BoardTests
 
 	static Unit UnitAt(int x, int y) { return GC.grid[x, y].unit; }
 
-	// ---- The jobs, from the start ----
+	// ---- A run, as it is played ----
 
 	[Fact]
 	public void ANormalRunStartsOnDepthOneOfTenWithThreeHeartsFourRoomPartsAndALockedExit()
